@@ -1,0 +1,10 @@
+using DORRIMEX.CMS.Common.DTOs.PageContentWidgets;
+
+namespace DORRIMEX.CMS.Common.Widgets.Checkout;
+
+/// <summary>
+/// Widget with no settings of its own; it only marks the page area.
+/// </summary>
+public class PaymentSuccess : PageWidget
+{
+}

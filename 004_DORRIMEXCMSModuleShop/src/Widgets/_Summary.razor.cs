@@ -1,0 +1,25 @@
+#nullable disable
+using DORRIMEX.CMS.Common.Interfaces;
+using DORRIMEX.CMS.Common.Widgets;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+
+namespace DORRIMEX.CMS.Module.Shop.Widgets
+{
+    public partial class _Summary
+    {
+        [Parameter]
+        public PageWidget Widget { get; set; }
+
+        private Common.DTOs.Basket.BasketDTO _basket;
+
+        protected override async Task OnInitializedAsync()
+        {
+            _basket = await BasketService.GetBasketExt(true);
+        }
+
+        [Inject]
+        private IWebBasketService BasketService { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace DORRIMEX.CMS.Shared.UI;
+
+/// <summary>
+/// Renders nothing. The class only supplies a component type.
+/// </summary>
+public class _Imports : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+    }
+}
