@@ -10,7 +10,9 @@ namespace DORRIMEX.CMS.Common
         TopBar,
         SiteMap,
         Socials,
-        Partners
+        Partners,
+        RawMenu,
+        WebsiteVersion
     }
 
     // Interface for menu service abstraction

@@ -8,6 +8,12 @@ namespace DORRIMEX.CMS.Common.Enumerations
         Info,
         Success,
         Warning,
-        Error
+        Error,
+        // The names the callers use for the same levels.
+        Information = Info,
+        success = Success,
+        warning = Warning,
+        error = Error,
+        Fatal = Error
     }
 }

@@ -16,6 +16,10 @@ namespace DORRIMEX.CMS.Common.Enumerations
         MultipleCurrenciesFound = -11,
         FailedToReserve = -20,
         NetworkError = -100,
-        SessionError = -101
+        SessionError = -101,
+        // The names the callers use for the same results.
+        Ok = OK,
+        Success = OK,
+        Error = NetworkError
     }
 }

@@ -11,6 +11,15 @@ namespace DORRIMEX.CMS.Common.Enumerations
         Rejected,
         InBasket,
         Completed,
-        Cancelled
+        Cancelled,
+        // The names the callers use for the same stages.
+        Saved = InProgress,
+        Pending = InProgress,
+        NotApplied = InProgress,
+        Applied = AwaitingApproval,
+        SUBMITTED = AwaitingApproval,
+        Unsuccessful = Rejected,
+        Complete = Completed,
+        UNKNOWN = -1
     }
 }

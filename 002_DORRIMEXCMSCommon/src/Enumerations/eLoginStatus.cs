@@ -10,6 +10,14 @@ namespace DORRIMEX.CMS.Common.Enumerations
         NotFound,
         InvalidCredentials,
         AwaitingEmailConfirmation,
-        Error
+        Error,
+        // The names the callers use for the same states.
+        Success = Active,
+        Complete = Active,
+        EmailNotConfirmed = AwaitingEmailConfirmation,
+        bad_password = InvalidCredentials,
+        Failed = Error,
+        Exception = Error,
+        error = Error
     }
 }

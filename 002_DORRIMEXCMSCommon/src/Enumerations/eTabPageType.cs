@@ -5,6 +5,11 @@ namespace DORRIMEX.CMS.Common.Enumerations
     /// </summary>
     public enum eTabPageType
     {
-        Garage = 0, Applications = 1, Home = 2, ClubAdmin = 3
+        Garage = 0, Applications = 1, Home = 2, ClubAdmin = 3,
+        // The names the callers use for the same tabs.
+        GARAGE = Garage, MyVehicles = Garage,
+        APPLICATIONS = Applications, MyApplications = Applications,
+        CALENDAR = Home, HomePage = Home,
+        GROUPS = ClubAdmin
     }
 }

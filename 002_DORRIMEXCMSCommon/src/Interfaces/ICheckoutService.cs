@@ -1,6 +1,6 @@
 using DORRIMEX.CMS.Common.DTOs.Checkout;
 using DORRIMEX.CMS.Common.DTOs.Consumer;
-using DORRIMEX.Constants.Enumerations;
+using DORRIMEX.CMS.Common.Enumerations;
 
 namespace DORRIMEX.CMS.Common.Interfaces
 {

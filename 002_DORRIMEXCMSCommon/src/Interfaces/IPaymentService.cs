@@ -1,5 +1,5 @@
 using DORRIMEX.CMS.Common.DTOs.Checkout;
-using DORRIMEX.Constants.Enumerations;
+using DORRIMEX.CMS.Common.Enumerations;
 using System;
 using System.Threading.Tasks;
 

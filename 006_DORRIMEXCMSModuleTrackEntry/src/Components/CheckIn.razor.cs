@@ -48,7 +48,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components
             // shows the link error instead of the form.
             if (Guid.TryParse(param, out Guid idParam))
             {
-                _participant = await TrackEntryService.GetTrackEntryParticipant(idParam);
+                _participant = await TrackEntryService.GetCheckInParticipant(idParam);
                 if (_participant != null)
                 {
                     // An EditContext exists only when a participant loaded, so the null check in
@@ -162,7 +162,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components
             AddTextField(builder, 39, "txtNOKPhone", "phone", L["ContactNumber"],
                 _participant.NextOfKin.PhoneNumber, value => _participant.NextOfKin.PhoneNumber = value, () => _participant.NextOfKin.PhoneNumber);
             AddTextField(builder, 40, "txtNOKRel", "text", L["NextOkKinRelationship"],
-                _participant.NextOkKinRelationship, value => _participant.NextOkKinRelationship = value, () => _participant.NextOkKinRelationship);
+                _participant.NextOfKin.Relationship, value => _participant.NextOfKin.Relationship = value, () => _participant.NextOfKin.Relationship);
 
             builder.OpenElement(41, "div");
             builder.AddAttribute(42, "class", "cell small-12");

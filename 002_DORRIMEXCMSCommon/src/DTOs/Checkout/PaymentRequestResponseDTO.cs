@@ -1,4 +1,4 @@
-using DORRIMEX.Constants.Enumerations;
+using DORRIMEX.CMS.Common.Enumerations;
 using System;
 
 namespace DORRIMEX.CMS.Common.DTOs.Checkout

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using DORRIMEX.CMS.Common.Enumerations;
 
 namespace DORRIMEX.CMS.Common.DTOs.DisplayCar

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using DORRIMEX.CMS.Common.Enumerations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq.Expressions;

@@ -1,4 +1,4 @@
-using DORRIMEX.Constants.Enumerations;
+using DORRIMEX.CMS.Common.Enumerations;
 
 namespace DORRIMEX.CMS.Common.DTOs.Event
 {

@@ -1,4 +1,5 @@
 using DORRIMEX.CMS.Common.Enumerations;
+using eDayOfWeek = System.DayOfWeek;
 
 namespace DORRIMEX.CMS.Common.DTOs.Shop;
 

@@ -1,5 +1,4 @@
 using DORRIMEX.CMS.Common.DTOs.Account;
-using DORRIMEX.CMS.Common.DTOs.PageContentWidgets;
 
 namespace DORRIMEX.CMS.Common.Widgets.Account;
 

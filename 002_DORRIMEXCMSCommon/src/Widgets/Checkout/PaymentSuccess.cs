@@ -1,4 +1,3 @@
-using DORRIMEX.CMS.Common.DTOs.PageContentWidgets;
 
 namespace DORRIMEX.CMS.Common.Widgets.Checkout;
 

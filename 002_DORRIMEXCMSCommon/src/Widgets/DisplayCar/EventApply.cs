@@ -1,4 +1,3 @@
-using DORRIMEX.CMS.Common.DTOs.PageContentWidgets;
 using DORRIMEX.CMS.Common.Widgets.Shop;
 
 namespace DORRIMEX.CMS.Common.Widgets.DisplayCar;

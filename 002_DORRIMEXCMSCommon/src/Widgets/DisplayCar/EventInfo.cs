@@ -1,5 +1,4 @@
 using DORRIMEX.CMS.Common.DTOs.DisplayCar;
-using DORRIMEX.CMS.Common.DTOs.PageContentWidgets;
 using DORRIMEX.CMS.Common.Widgets.Shop;
 
 namespace DORRIMEX.CMS.Common.Widgets.DisplayCar;

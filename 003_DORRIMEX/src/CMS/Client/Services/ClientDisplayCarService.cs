@@ -1,7 +1,6 @@
 using DORRIMEX.CMS.Client.Services;
 using DORRIMEX.CMS.Common.DTOs.DisplayCar;
 using DORRIMEX.CMS.Common.DTOs.Product;
-using DORRIMEX.CMS.Common.DTOs.Shared;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.Blazor.Shared.UI.Helpers;
 using System;

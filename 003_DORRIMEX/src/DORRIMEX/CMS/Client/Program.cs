@@ -2,7 +2,6 @@ using Blazored.LocalStorage;
 using CMS.Client.Services;
 using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Server.Interfaces;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
@@ -24,10 +23,6 @@ namespace DORRIMEX.CMS.Client
 
             builder.Services.AddLocalization(options => options.ResourcesPath = "Resources");
 
-            builder.Services.AddBlazorBootstrap();
-
-            builder.Services.AddScoped<ILogForwarderService, LogForwarderService>();
-
             // Every service that takes a plain HttpClient gets this one, rooted at the "HostUrl"
             // setting; a missing setting makes the Uri constructor throw on first resolve.
             builder.Services.AddScoped(sp =>
@@ -40,24 +35,14 @@ namespace DORRIMEX.CMS.Client
             builder.Services.AddScoped<IProductService, ClientProductService>();
             // Client services are registered against the shared interfaces so UI components can
             // call them without knowing they run in the browser.
-            builder.Services.AddScoped<IAccountService, DORRIMEX.CMS.Client.Services.ClientAccountService>();
+            builder.Services.AddScoped<IAccountService, DORRIMEX.CMS.Client.Service.ClientAccountService>();
             builder.Services.AddScoped<DORRIMEX.CMS.Client.Services.ClientHttpService>();
-
-            builder.Services.AddScoped<IBookingService, DORRIMEX.CMS.Client.Services.ClientBookingService>();
-            builder.Services.AddScoped<ICacheService, DORRIMEX.CMS.Client.Services.CacheService>();
 
             builder.Services.AddScoped<IDisplayCarService, ClientDisplayCarService>();
 
             builder.Services.AddScoped<IWebsiteService, ClientWebsiteService>();
 
-            // CacheService alone gets a typed client pointed at "CacheUrl" instead of the host.
-            builder.Services.AddHttpClient<DORRIMEX.CMS.Client.Services.CacheService>(client =>
-            {
-                client.BaseAddress = new Uri(builder.Configuration["CacheUrl"]);
-            });
             builder.Services.AddBlazoredLocalStorage();
-
-            builder.Services.AddBlazorBootstrap();
             // Registered once as its concrete type and aliased below, so both names resolve to the
             // same scoped instance and a notification raised through one reaches listeners of the
             // other.

@@ -1,0 +1,16 @@
+namespace DORRIMEX.CMS.Common.Enumerations
+{
+    /// <summary>
+    /// Type of an event, as numbered by the server.
+    /// </summary>
+    public enum eEventType
+    {
+    }
+
+    /// <summary>
+    /// Classification of an event, as numbered by the server.
+    /// </summary>
+    public enum eEventClassification
+    {
+    }
+}
