@@ -12,5 +12,8 @@ namespace DORRIMEX.CMS.Common.Enumerations
     /// </summary>
     public enum eEventClassification
     {
+        SemiExclusive = 1,
+        OpenPitLane = 2,
+        General = 3
     }
 }

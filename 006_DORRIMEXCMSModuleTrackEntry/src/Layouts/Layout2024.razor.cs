@@ -2,7 +2,6 @@ using DORRIMEX.Blazor.Shared.UI.Components;
 using DORRIMEX.CMS.Common.DTOs.Basket;
 using DORRIMEX.CMS.Common.Helpers;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Common.ViewModels.Enums;
 using DORRIMEX.CMS.Shared.UI.HeaderBars;
 using DORRIMEX.CMS.Shared.UI.Layouts;
 using Microsoft.AspNetCore.Components;

@@ -1,7 +1,5 @@
 using DORRIMEX.CMS.Common;
-using DORRIMEX.CMS.Common.Constants;
 using DORRIMEX.CMS.Common.DTOs.TrackEntry;
-using DORRIMEX.CMS.Common.Entities.Cms.Forms;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Common.Widgets.Shared;
 using DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor;

@@ -1,7 +1,6 @@
 using DORRIMEX.CMS.Common.DTOs.Basket;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Common.Widgets;
-using DORRIMEX.Constants;
 using Microsoft.AspNetCore.Components;
 
 namespace DORRIMEX.CMS.Module.TrackEntry.Widgets;

@@ -1,4 +1,3 @@
-using DORRIMEX.CMS.Common.DTOs.Products;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components;
 using System.Web;

@@ -4,7 +4,6 @@ using DORRIMEX.CMS.Common.DTOs.Product;
 using DORRIMEX.CMS.Common.Enumerations;
 using DORRIMEX.CMS.Common.Helpers;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Shared.UI.Components.Layout;
 using DORRIMEX.CMS.Shared.UI.Components.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,5 +1,4 @@
 using DORRIMEX.Blazor.Shared.UI.Components;
-using DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

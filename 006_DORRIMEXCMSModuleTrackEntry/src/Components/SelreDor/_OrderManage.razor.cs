@@ -4,7 +4,6 @@ using DORRIMEX.CMS.Common.DTOs.TrackEntry;
 using DORRIMEX.CMS.Common.Enumerations;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Shared.UI.Components.Shared;
-using DORRIMEX.Constants.Enumerations;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

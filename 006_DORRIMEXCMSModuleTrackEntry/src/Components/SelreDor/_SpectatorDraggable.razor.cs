@@ -1,4 +1,4 @@
-using DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
+using static DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components;
 

@@ -1,4 +1,5 @@
-using DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
+using static DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
+using EventManageDTO = DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;

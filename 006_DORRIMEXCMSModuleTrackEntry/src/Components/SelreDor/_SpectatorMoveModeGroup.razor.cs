@@ -1,14 +1,10 @@
-using DORRIMEX.CMS.Common.CustomObjects;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Module.Shop.Common.DTOs.Products;
-using DORRIMEX.CMS.Common.DTOs.TrackEntry;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
+using static DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
 using DORRIMEX.CMS.Common.Enumerations;
 using Microsoft.AspNetCore.Components.Web;
 using System.Threading.Tasks;
-using DORRIMEX.CMS.Common.Constants;
 
 namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
 {
