@@ -6,7 +6,7 @@ namespace DORRIMEX.CMS.Shared.UI;
 /// <summary>
 /// Renders nothing. The class only supplies a component type.
 /// </summary>
-public class _Imports : ComponentBase
+public partial class _Imports : ComponentBase
 {
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

@@ -8,9 +8,9 @@ namespace DORRIMEX.CMS.Common.Interfaces
     public interface IToastService
     {
         /// <summary>
-        /// secondsToDisplay defaults to 2.
+        /// The level defaults to Success and autoHideSeconds to 2.
         /// </summary>
-        void ShowToast(string message, ToastLevel level, int secondsToDisplay = 2, bool showCloseButton = false);
+        void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false, int iconType = 0);
         /// <summary>
         /// Async counterpart of ShowToast with the same defaults.
         /// </summary>

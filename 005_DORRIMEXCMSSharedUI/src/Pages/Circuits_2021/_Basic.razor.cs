@@ -3,7 +3,6 @@ using DORRIMEX.CMS.Common.Widgets;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Common.Widgets.Shared;
 using DORRIMEX.CMS.Shared.UI.Components.Account;
-using DORRIMEX.CMS.Shared.UI.Widgets.Tables;
 using Microsoft.AspNetCore.Components.Authorization;
 using DORRIMEX.CMS.Shared.UI.Widgets.Shared;
 using DORRIMEX.CMS.Shared.UI.Components.Shared;

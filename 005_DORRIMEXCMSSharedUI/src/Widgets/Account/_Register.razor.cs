@@ -5,7 +5,6 @@ using DORRIMEX.CMS.Common.DTOs.Account;
 using DORRIMEX.CMS.Common.DTOs.Consumer;
 using DORRIMEX.CMS.Common.Enumerations;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Common.Utility;
 using DORRIMEX.CMS.Common.Widgets.Account;
 using DORRIMEX.CMS.Shared.UI.Components.Account;
 using DORRIMEX.CMS.Shared.UI.Components.Helpers;

@@ -3,7 +3,6 @@ using DORRIMEX.CMS.Common.Enumerations;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Common.Widgets;
 using DORRIMEX.CMS.Shared.UI.Components.Shared;
-using DORRIMEX.CMS.Shared.UI.Helpers;
 using DORRIMEX.CMS.Shared.UI.ViewModels;
 using Microsoft.AspNetCore.Components;
 using System.Web;
