@@ -10,7 +10,7 @@ namespace DORRIMEX.CMS.Common.Interfaces
         /// <summary>
         /// The level defaults to Success and autoHideSeconds to 2.
         /// </summary>
-        void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false, int iconType = 0);
+        void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false);
         /// <summary>
         /// Async counterpart of ShowToast with the same defaults.
         /// </summary>

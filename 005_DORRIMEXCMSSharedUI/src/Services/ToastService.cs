@@ -16,9 +16,8 @@ public class ToastService : IToastService
     private CancellationTokenSource _countdown;
 
     /// <summary>
-    /// iconType is taken for the caller that passes it; the toast's look follows the level.
     /// </summary>
-    public void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false, int iconType = 0)
+    public void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false)
     {
         _countdown?.Cancel();
         var countdown = _countdown = new CancellationTokenSource();

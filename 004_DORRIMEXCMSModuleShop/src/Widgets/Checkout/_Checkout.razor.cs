@@ -332,7 +332,7 @@ namespace DORRIMEX.CMS.Module.Shop.Widgets.Checkout
 
             if (!await CheckoutService.ConfirmOrder(_checkout.OrderId))
             {
-                ToastService.ShowToast("Unfortunately an error occured while confirming your order. Please try again or contact us", ToastLevel.Error, iconType: 2);
+                ToastService.ShowToast("Unfortunately an error occured while confirming your order. Please try again or contact us", ToastLevel.Error);
                 _confirmingOrder = false;
                 return;
             }
