@@ -15,8 +15,6 @@ public class ToastService : IToastService
 
     private CancellationTokenSource _countdown;
 
-    /// <summary>
-    /// </summary>
     public void ShowToast(string message, ToastLevel level = ToastLevel.Success, int autoHideSeconds = 2, bool showCloseButton = false)
     {
         _countdown?.Cancel();
