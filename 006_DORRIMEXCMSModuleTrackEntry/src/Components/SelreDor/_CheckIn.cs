@@ -480,7 +480,7 @@ public class _CheckIn : ComponentBase
         if (await TrackEntryService.SaveCheckInParticipant(_orderItemId!.Value, _participant!) != 0)
         {
             ToastService.ShowToast("Error when checking in. Please try again or contact us for support.",
-                ToastLevel.Warning, secondsToDisplay: 5);
+                ToastLevel.Warning, autoHideSeconds: 5);
         }
         else
         {
@@ -488,9 +488,9 @@ public class _CheckIn : ComponentBase
             // participant with no check-in time gets "Checked in", and one who already has a time
             // gets "Details saved".
             if(!_participant!.CheckedIn.HasValue)
-                ToastService.ShowToast("Checked in successfully", ToastLevel.Success, secondsToDisplay: 2);
+                ToastService.ShowToast("Checked in successfully", ToastLevel.Success, autoHideSeconds: 2);
             else
-                ToastService.ShowToast("Details successfully saved", ToastLevel.Success, secondsToDisplay: 2);
+                ToastService.ShowToast("Details successfully saved", ToastLevel.Success, autoHideSeconds: 2);
         }
 
 
