@@ -1,10 +1,15 @@
 using Blazored.LocalStorage;
 using CMS.Client.Services;
+using DORRIMEX.CMS.Client.Service;
+using DORRIMEX.CMS.Client.Services;
 using DORRIMEX.CMS.Common;
+using DORRIMEX.CMS.Common.Helpers;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using System;
 using System.Net.Http;
@@ -15,43 +20,65 @@ namespace DORRIMEX.CMS.Client
     /// Client entry point: registers every service the pages and widgets resolve, then starts the
     /// WebAssembly host.
     /// </summary>
-    internal class Program
+    public class Program
     {
         static async Task Main(string[] args)
         {
             var builder = WebAssemblyHostBuilder.CreateDefault(args);
+            builder.RootComponents.Add<App>("#app");
+            builder.RootComponents.Add<HeadOutlet>("head::after");
 
-            builder.Services.AddLocalization(options => options.ResourcesPath = "Resources");
+            AddServices(builder.Services, builder.Configuration);
+
+            await builder.Build().RunAsync();
+        }
+
+        /// <summary>
+        /// The registrations, apart from the host, so a test can register the same services.
+        /// </summary>
+        public static void AddServices(IServiceCollection services, IConfiguration configuration)
+        {
+            services.AddLocalization(options => options.ResourcesPath = "Resources");
 
             // Every service that takes a plain HttpClient gets this one, rooted at the "HostUrl"
             // setting; a missing setting makes the Uri constructor throw on first resolve.
-            builder.Services.AddScoped(sp =>
+            services.AddScoped(sp =>
             {
-                HttpClient _client = new HttpClient() { BaseAddress = new Uri(builder.Configuration["HostUrl"]) };
+                HttpClient _client = new HttpClient() { BaseAddress = new Uri(configuration["HostUrl"]) };
                 return _client;
             });
 
-            builder.Services.AddScoped<IMenuService, ClientMenuService>();
-            builder.Services.AddScoped<IProductService, ClientProductService>();
+            services.AddScoped<IMenuService, ClientMenuService>();
+            services.AddScoped<IProductService, ClientProductService>();
             // Client services are registered against the shared interfaces so UI components can
             // call them without knowing they run in the browser.
-            builder.Services.AddScoped<IAccountService, DORRIMEX.CMS.Client.Service.ClientAccountService>();
-            builder.Services.AddScoped<DORRIMEX.CMS.Client.Services.ClientHttpService>();
+            services.AddScoped<IAccountService, DORRIMEX.CMS.Client.Service.ClientAccountService>();
+            services.AddScoped<DORRIMEX.CMS.Client.Services.ClientHttpService>();
 
-            builder.Services.AddScoped<IDisplayCarService, ClientDisplayCarService>();
+            services.AddScoped<IDisplayCarService, ClientDisplayCarService>();
 
-            builder.Services.AddScoped<IWebsiteService, ClientWebsiteService>();
+            services.AddScoped<IWebsiteService, ClientWebsiteService>();
+            services.AddScoped<ICatalogService, CatalogService>();
+            services.AddScoped<IWebBasketService, ClientWebBasketService>();
+            services.AddScoped<ICheckoutService, ClientCheckoutService>();
+            services.AddScoped<IPaymentService, ClientPaymentService>();
+            services.AddScoped<IAddressService, ClientAddressService>();
+            services.AddScoped<IAddressLookupService, LoqateAddressLookupService>();
+            services.AddScoped<IAllocatedAreaService, ClientAllocatedAreaService>();
+            services.AddScoped<IEDocumentService, ClientEDocumentService>();
+            services.AddScoped<IQuestionnaireService, ClientQuestionnaireService>();
+            services.AddScoped<ISafService, ClientSafService>();
+            services.AddScoped<ITrackEntryService, ClientTrackEntryService>();
+            services.AddScoped<IStringLocalizerFactory, JsonStringLocalizerFactory>();
 
-            builder.Services.AddBlazoredLocalStorage();
+            services.AddBlazoredLocalStorage();
             // Registered once as its concrete type and aliased below, so both names resolve to the
             // same scoped instance and a notification raised through one reaches listeners of the
             // other.
-            builder.Services.AddScoped<ClientAuthenticationStateProvider>();
-            builder.Services.AddScoped<AuthenticationStateProvider>(provider => provider.GetRequiredService<ClientAuthenticationStateProvider>());
+            services.AddScoped<ClientAuthenticationStateProvider>();
+            services.AddScoped<AuthenticationStateProvider>(provider => provider.GetRequiredService<ClientAuthenticationStateProvider>());
 
-            builder.Services.AddCascadingAuthenticationState();
-
-            await builder.Build().RunAsync();
+            services.AddCascadingAuthenticationState();
         }
     }
 }

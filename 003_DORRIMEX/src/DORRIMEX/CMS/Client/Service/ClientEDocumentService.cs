@@ -37,5 +37,25 @@ namespace DORRIMEX.CMS.Client.Service
             return await response.Content.ReadFromJsonAsync<eDocumentResponseDTO>();
         }
 
+        public Task<Stream> GeneratePdfForOrder(Guid orderId, string isoLanguage) => GetPdf($"/api/eDocument/PdfAll/{orderId}/{isoLanguage}");
+
+        public Task<Stream> GeneratePdfForOrderItem(Guid orderItemId, string isoLanguage) => GetPdf($"/api/eDocument/Pdf/{orderItemId}/{isoLanguage}");
+
+        public Task<Stream> GeneratePdfFromPrintJobId(Guid printJobId, string isoLanguage) => GetPdf($"/api/eDocument/PrintJob/{printJobId}/{isoLanguage}");
+
+        /// <summary>
+        /// The document stream from the server; null on a non-success status, as GetEDocument.
+        /// </summary>
+        private async Task<Stream> GetPdf(string url)
+        {
+            var response = await _httpClient.GetAsync(url);
+            if (response == null || !response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            return await response.Content.ReadAsStreamAsync();
+        }
+
     }
 }

@@ -2,7 +2,7 @@ using DORRIMEX.CMS.Common.DTOs.Catalog;
 using DORRIMEX.CMS.Common.DTOs.Checkout;
 using DORRIMEX.CMS.Common.DTOs.Consumer;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.Constants.Enumerations;
+using DORRIMEX.CMS.Common.Enumerations;
 using Microsoft.Extensions.Logging;
 using System.Net.Http.Json;
 

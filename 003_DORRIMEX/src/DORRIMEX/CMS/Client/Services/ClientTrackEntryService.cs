@@ -1,6 +1,5 @@
 using DORRIMEX.CMS.Common.DTOs.Event;
 using DORRIMEX.CMS.Common.DTOs.TrackEntry;
-using DORRIMEX.CMS.Common.DTOs.TrackEntry.EventManageDTO;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.Extensions.Logging;
 using System.Net.Http.Json;
@@ -62,7 +61,7 @@ public class ClientTrackEntryService(HttpClient httpClient, ILogger<ClientTrackE
         }
     }
 
-    public async Task<int> SetParticipant(Guid orderItemId, ParticipantDTO participant)
+    public async Task<int> SetParticipant(Guid orderItemId, EventManageDTO.ParticipantDTO participant)
     {
         try
         {

@@ -1,5 +1,6 @@
 using DORRIMEX.CMS.Common.DTOs.Consumer;
 using DORRIMEX.CMS.Common.Interfaces;
+using Microsoft.Extensions.Configuration;
 using System.Globalization;
 using System.Net.Http.Json;
 using System.Web;
@@ -13,12 +14,15 @@ namespace DORRIMEX.CMS.Client.Services
     public class LoqateAddressLookupService : IAddressLookupService
     {
         private readonly HttpClient? _httpClient;
+        // The service's origin, the "AddressLookupUrl" setting.
+        private readonly string _baseUrl;
 
         private const string API_KEY = "YOUR_LOQATE_API_KEY"; //Loqate key
 
-        public LoqateAddressLookupService(HttpClient? httpClient)
+        public LoqateAddressLookupService(HttpClient? httpClient, IConfiguration configuration)
         {
             _httpClient = httpClient;
+            _baseUrl = configuration["AddressLookupUrl"];
         }
 
         /// <summary>
@@ -29,7 +33,7 @@ namespace DORRIMEX.CMS.Client.Services
         {
             // The query starts with "?&", so every parameter after it can be appended uniformly
             // with a leading ampersand.
-            var url = "https://api.addressy.com/Capture/Interactive/Find/v1.10/json3.ws?";
+            var url = _baseUrl + "/Capture/Interactive/Find/v1.10/json3.ws?";
 
             url += $"&Key={HttpUtility.UrlEncode(API_KEY)}";
             url += $"&Text={HttpUtility.UrlEncode(text)}";
@@ -54,7 +58,7 @@ namespace DORRIMEX.CMS.Client.Services
         /// </summary>
         public async Task<AddressDTO?> Retrieve(string id)
         {
-            var url = "https://api.addressy.com/Capture/Interactive/Retrieve/v1.00/json3.ws?";
+            var url = _baseUrl + "/Capture/Interactive/Retrieve/v1.00/json3.ws?";
 
             url += $"&Key={HttpUtility.UrlEncode(API_KEY)}";
             url += $"&Id={HttpUtility.UrlEncode(id)}";
