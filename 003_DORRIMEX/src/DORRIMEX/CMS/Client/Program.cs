@@ -4,7 +4,14 @@ using DORRIMEX.CMS.Client.Service;
 using DORRIMEX.CMS.Client.Services;
 using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.Helpers;
+using DORRIMEX.CMS.Common.DTOs.Account;
+using DORRIMEX.CMS.Common.DTOs.Consumer;
+using DORRIMEX.CMS.Common.DTOs.DisplayCar;
+using DORRIMEX.CMS.Common.DTOs.TrackEntry;
 using DORRIMEX.CMS.Common.Interfaces;
+using DORRIMEX.CMS.Shared.UI.Services;
+using DORRIMEX.CMS.Shared.UI.Validators;
+using FluentValidation;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
@@ -70,6 +77,19 @@ namespace DORRIMEX.CMS.Client
             services.AddScoped<ISafService, ClientSafService>();
             services.AddScoped<ITrackEntryService, ClientTrackEntryService>();
             services.AddScoped<IStringLocalizerFactory, JsonStringLocalizerFactory>();
+            services.AddScoped<IToastService, ToastService>();
+            services.AddScoped<IModalService, ModalService>();
+            services.AddScoped<TopBarIconService>();
+
+            // The validators FluentValidationValidator finds by the edited model's type.
+            services.AddScoped<IValidator<AddressDTO>, AddressValidator>();
+            services.AddScoped<IValidator<CheckInParticipantDTO>, CheckInParticipantValidator>();
+            services.AddScoped<IValidator<ClubDTO>, ClubRegisterValidator>();
+            services.AddScoped<IValidator<LoginRequestDTO>, LoginRequestDTOValidator>();
+            services.AddScoped<IValidator<OrderManageDTO>, OrderManageValidator>();
+            services.AddScoped<IValidator<ParticipantDTO>, ParticipantValidator>();
+            services.AddScoped<IValidator<DORRIMEX.CMS.Common.DTOs.Questionnaire.QuestionDTO>, QuestionValidator>();
+            services.AddScoped<IValidator<RegisterRequestDTO>, RegisterRequestDTOValidator>();
 
             services.AddBlazoredLocalStorage();
             // Registered once as its concrete type and aliased below, so both names resolve to the
