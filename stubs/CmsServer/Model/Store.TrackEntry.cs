@@ -4,6 +4,7 @@
 // A confirmed order's AddTrackEntry lines become the slots of a new order group.
 using System.Text.Json;
 using DORRIMEX.CMS.Common.DTOs.Basket;
+using DORRIMEX.CMS.Common.DTOs.Consumer;
 using DORRIMEX.CMS.Common.DTOs.Event;
 using DORRIMEX.CMS.Common.DTOs.Product;
 using DORRIMEX.CMS.Common.DTOs.Questionnaire;
@@ -281,9 +282,9 @@ public partial class Store
         {
             Firstname = p.Firstname, Surname = p.Lastname, Email = p.Email,
             DietaryInformation = p.DietaryInfo, MedialInformation = p.MedicalInfo,
-            NextOfKin = new CheckInParticipantDTO.NextOfKinDTO()
         };
         d.NextOfKin ??= new CheckInParticipantDTO.NextOfKinDTO();
+        d.NextOfKin.Address ??= new AddressDTO();
         d.EventName = ev?.Name;
         d.EventVenue = ev?.Venue?.FullName;
         d.EventDate = ev?.Date.ToString("ddd dd MMM yyyy");
