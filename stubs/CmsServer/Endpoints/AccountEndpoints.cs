@@ -40,8 +40,9 @@ public static class AccountEndpoints
             lock (store.Sync)
             {
                 var session = store.Session(ctx);
-                if (req.AllSessions == true && session.Customer != null)
-                    foreach (var other in store.Sessions.Values.Where(s => s.Customer == session.Customer)) other.Customer = null;
+                var customer = session.Customer;
+                if (req.AllSessions == true && customer != null)
+                    foreach (var other in store.Sessions.Values.Where(s => s.Customer == customer)) other.Customer = null;
                 store.ClearBasket(session.Basket);
                 store.Sessions.Remove(session.Id);
                 return Results.Text("Session-Id=; expires=Thu, 01 Jan 1970 00:00:00 GMT; path=/", "text/plain");

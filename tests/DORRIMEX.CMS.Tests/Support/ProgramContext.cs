@@ -1,11 +1,17 @@
 using System.Net.Http.Json;
 using Bunit;
+using CmsServer;
+using CmsServer.Model;
 using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components.WebAssembly.Services;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
 
@@ -18,10 +24,19 @@ namespace DORRIMEX.CMS.Tests.Support;
 /// </summary>
 public abstract class ProgramContext : BunitContext
 {
-    protected HttpClient Server { get; } = CmsServerHost.Start();
+    private readonly WebApplication _server = CmsServerApp.Create([], b => b.WebHost.UseTestServer());
+
+    /// <summary>The client on the stand-in, with this test's session.</summary>
+    protected HttpClient Server { get; }
+
+    /// <summary>The stand-in's model, for what only its console shows (the reset link).</summary>
+    protected Store Store => _server.Services.GetRequiredService<Store>();
 
     protected ProgramContext()
     {
+        _server.Start();
+        Server = _server.GetTestClient();
+        Server.DefaultRequestHeaders.Add("Session-Id", Guid.NewGuid().ToString());
         JSInterop.Mode = JSRuntimeMode.Loose;
         var configuration = new ConfigurationBuilder()
             .AddInMemoryCollection(new Dictionary<string, string> { ["HostUrl"] = "http://localhost/", ["Version"] = "test" })
