@@ -12,6 +12,6 @@ namespace DORRIMEX.CMS.Common.Interfaces
         /// <summary>
         /// Stores the signature image sent as base64 along with the signer's ip and user agent.
         /// </summary>
-        Task<string> SaveSignature(string base64, Guid publicId, string ip, string userAgent);
+        Task<string> SaveSignature(string base64, Guid publicId, string ip = "", string userAgent = "");
     }
 }

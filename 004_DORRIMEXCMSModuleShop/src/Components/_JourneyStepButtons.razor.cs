@@ -1,10 +1,9 @@
 using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.DTOs.Basket;
 using DORRIMEX.CMS.Common.Interfaces;
-using DORRIMEX.CMS.Common.Shared;
 using DORRIMEX.CMS.Common.Widgets;
 using DORRIMEX.CMS.Common.Widgets.Shop;
-using DORRIMEX.CMS.Common.Widgets.Shop.CheckoutJourney;
+using static DORRIMEX.CMS.Common.Widgets.Shop.CheckoutJourney;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

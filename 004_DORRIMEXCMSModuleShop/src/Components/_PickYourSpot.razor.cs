@@ -1,20 +1,15 @@
 using DORRIMEX.CMS.Shared.UI.Components;
 using DORRIMEX.CMS.Shared.UI.Components.Shared;
-using DORRIMEX.CMS.Client;
-using DORRIMEX.Blazor.Shared.Infrastructure.Client.Module;
 using DORRIMEX.Blazor.Shared.UI.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using DORRIMEX.CMS.Common.Extensions;
 using DORRIMEX.CMS.Common.Interfaces;
 using DORRIMEX.CMS.Common.DTOs.Shop;
 using System.Web;
-using DORRIMEX.CMS.Common.Extensions.Client;
 using Microsoft.AspNetCore.Components.Authorization;
 using DORRIMEX.CMS.Shared;
-using DORRIMEX.Constants;
 using DORRIMEX.CMS.Common.Enumerations;
 
 namespace DORRIMEX.CMS.Module.Shop.Components

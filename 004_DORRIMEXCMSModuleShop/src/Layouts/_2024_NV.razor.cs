@@ -14,7 +14,6 @@ using DORRIMEX.Blazor.Shared.UI.Components;
 using System;
 using System.Threading.Tasks;
 using DORRIMEX.CMS.Common.Widgets;
-using DORRIMEX.CMS.Common.Models;
 
 namespace DORRIMEX.CMS.Module.Shop.Layouts;
 

@@ -2,7 +2,6 @@ using DORRIMEX.CMS.Common.DTOs.Checkout;
 using DORRIMEX.CMS.Common.Enumerations;
 using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components;
-using DORRIMEX.Constants.Enumerations;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 

@@ -46,7 +46,7 @@ public partial class _Method_Voucher : PaymentMethodBase
         {
             ToastService.ShowToast("Error while applying your voucher. Please try again or contact us", DORRIMEX.CMS.Common.Enumerations.ToastLevel.Error);
         }
-        else if (useVoucherResult.Result != Constants.Enumerations.ePaymentRequestResponse.Success)
+        else if (useVoucherResult.Result != DORRIMEX.CMS.Common.Enumerations.ePaymentRequestResponse.Success)
         {
             ToastService.ShowToast($"Error while applying your voucher {useVoucherResult.Result}. Please try again or contact us", DORRIMEX.CMS.Common.Enumerations.ToastLevel.Error);
         }
