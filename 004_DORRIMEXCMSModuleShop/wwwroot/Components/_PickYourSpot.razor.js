@@ -1,6 +1,6 @@
 // Map module of _PickYourSpot. The svg map from the server holds its places as elements with the
-// class "seat", data-id (the spot id) and data-ref, grouped in rows (<g class="row">, places in
-// document order). A place taken by someone else has the class "booked".
+// class "seat", the spot id as id and its name as data-ref; a place taken by someone else has the
+// class "booked". Places with the same y are one row, in the order of their x.
 
 let _component = null;
 let _scale = 1;
@@ -10,7 +10,7 @@ function seats() {
 }
 
 function seat(id) {
-    return document.querySelector(`#svg-container .seat[data-id="${id}"]`);
+    return seats().find(place => place.id === id);
 }
 
 function map() {
@@ -27,12 +27,18 @@ function applyScale() {
 
 // A free place whose neighbours on both sides of its row are taken.
 function singleGaps(isTaken) {
+    const x = place => parseFloat(place.getAttribute('x'));
+    const rows = new Map();
+    seats().forEach(place => {
+        const y = place.getAttribute('y');
+        rows.set(y, [...(rows.get(y) || []), place]);
+    });
     const gaps = [];
-    document.querySelectorAll('#svg-container .row').forEach(row => {
-        const places = Array.from(row.querySelectorAll('.seat'));
-        for (let i = 1; i < places.length - 1; i++) {
-            if (!isTaken(places[i]) && isTaken(places[i - 1]) && isTaken(places[i + 1])) {
-                gaps.push({ id: places[i].dataset.id, ref: places[i].dataset.ref });
+    rows.forEach(row => {
+        row.sort((a, b) => x(a) - x(b));
+        for (let i = 1; i < row.length - 1; i++) {
+            if (!isTaken(row[i]) && isTaken(row[i - 1]) && isTaken(row[i + 1])) {
+                gaps.push({ id: row[i].id, ref: row[i].dataset.ref });
             }
         }
     });
@@ -55,7 +61,7 @@ export function initMap() {
     places.forEach(place => {
         place.addEventListener('click', () => {
             if (!place.classList.contains('booked')) {
-                _component.invokeMethodAsync('OnSeatClicked', place.dataset.id, place.dataset.ref);
+                _component.invokeMethodAsync('OnSeatClicked', place.id, place.dataset.ref);
             }
         });
     });
@@ -101,5 +107,5 @@ export function findFirstSingleGap() {
 }
 
 export function checkForGapsAtSelectionEnd(selectedIds) {
-    return singleGaps(place => place.classList.contains('booked') || selectedIds.includes(place.dataset.id));
+    return singleGaps(place => place.classList.contains('booked') || selectedIds.includes(place.id));
 }

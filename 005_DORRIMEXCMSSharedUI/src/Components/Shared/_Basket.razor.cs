@@ -225,6 +225,15 @@ public class _Basket : ComponentBase, IDisposable
             builder.CloseComponent();
         }
 
+        if (!IsCheckout && BasketDTO?.TotalItems > 0)
+        {
+            builder.OpenElement(75, "a");
+            builder.AddAttribute(76, "class", "empty-basket");
+            builder.AddAttribute(77, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, EmptyBasket));
+            builder.AddContent(78, L["Empty basket"].Value);
+            builder.CloseElement();
+        }
+
         builder.CloseElement();
         builder.CloseElement();
     }

@@ -133,9 +133,9 @@ public class ClientWebBasketService : IWebBasketService
         try
         {
             var response = await _httpClient.DeleteAsync($"/api/Basket");
-            // Raised whatever status the DELETE returned, and with no subscriber check, so a
-            // missing handler throws and is only logged.
-            await OnBasketUpdated.Invoke(null, false);
+            // The basket is reloaded whatever status the DELETE returned, so the page shows the
+            // server's actual state.
+            await GetBasketExt(false);
         }
         catch (Exception ex)
         {
