@@ -98,6 +98,8 @@ namespace DORRIMEX.CMS.Client
             services.AddScoped<ClientAuthenticationStateProvider>();
             services.AddScoped<AuthenticationStateProvider>(provider => provider.GetRequiredService<ClientAuthenticationStateProvider>());
 
+            // AuthorizeView (the NeedsAuth page templates, the account widgets) needs the authorization services.
+            services.AddAuthorizationCore();
             services.AddCascadingAuthenticationState();
         }
     }

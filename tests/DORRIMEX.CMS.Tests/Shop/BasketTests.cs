@@ -1,0 +1,50 @@
+using Bunit;
+using DORRIMEX.CMS.Common.DTOs.Basket;
+using ShopLayout = DORRIMEX.CMS.Module.Shop.Layouts._2024;
+
+namespace DORRIMEX.CMS.Tests.Shop;
+
+/// <summary>
+/// The Shop layout's header shows the session's basket from the stand-in; its side basket changes
+/// quantities, removes lines and empties after the confirm dialog.
+/// </summary>
+public class BasketTests : ShopContext
+{
+    [Fact]
+    public void Side_basket_changes_a_quantity_removes_a_line_and_empties_after_confirming()
+    {
+        AddToBasket(Adult, 1);
+        AddToBasket(Programme, 1);
+        var layout = Render<ShopLayout>(p => p.Add(l => l.Body, "<p>page</p>"));
+        layout.WaitForAssertion(() => Assert.Contains("2 items", layout.Find("a.basket-text").TextContent));
+
+        layout.Find("a.basket-text").Click();
+        layout.WaitForAssertion(() => Assert.Contains("Reserved for", layout.Find("aside.basket-side-menu.show").TextContent));
+        layout.Find("aside .basket-item a.add").Click();
+        layout.WaitForAssertion(() => Assert.Contains("£58", layout.Find("a.basket-text").TextContent));
+        layout.FindAll("aside .basket-item a.remove")[1].Click();
+        layout.WaitForAssertion(() => Assert.Single(layout.FindAll("aside .basket-item")));
+        layout.WaitForAssertion(() => Assert.Contains("2 items", layout.Find("a.basket-text").TextContent));
+
+        layout.Find("aside a.empty-basket").Click();
+        layout.WaitForAssertion(() => Assert.Contains("Are you sure?", layout.Find(".reveal").TextContent));
+        layout.FindAll(".reveal a.button").Single(a => a.TextContent == "Remove all").Click();
+        layout.WaitForAssertion(() => Assert.Contains("You haven't added anything", layout.Find("aside").TextContent));
+        Assert.Equal(0, Basket().TotalItems);
+    }
+
+    [Fact]
+    public void Totals_count_child_lines_and_price_the_top_level_lines_and_delivery()
+    {
+        var pitch = new BasketItemDTO { QuantityRequired = 2, UnitPriceIncVat = 30, ChildItems = [new() { QuantityRequired = 3, UnitPriceIncVat = 15 }] };
+        var programme = new BasketItemDTO { QuantityRequired = 1, UnitPriceIncVat = 8, ChildItems = [] };
+        var basket = new BasketDTO
+        {
+            ItemGroups = [new() { Items = [pitch, programme] }],
+            DeliveryOption = new BasketItemDTO { QuantityRequired = 1, UnitPriceIncVat = 3.5m }
+        };
+
+        Assert.Equal(6, basket.TotalItems);
+        Assert.Equal(2 * 30 + 8 + 3.5m, basket.TotalPrice);
+    }
+}

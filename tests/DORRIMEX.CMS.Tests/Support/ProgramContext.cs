@@ -1,0 +1,48 @@
+using System.Net.Http.Json;
+using Bunit;
+using DORRIMEX.CMS.Common;
+using DORRIMEX.CMS.Common.Interfaces;
+using Microsoft.AspNetCore.Components.WebAssembly.Services;
+using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Localization;
+
+namespace DORRIMEX.CMS.Tests.Support;
+
+/// <summary>
+/// A bUnit context set up as the program runs a page: the services Program registers, English
+/// texts loaded as App loads them, JS interop loose, and the HttpClient on the CMS server stand-in
+/// hosted in-process. The Session-Id cookie the client reads is the session of that HttpClient.
+/// </summary>
+public abstract class ProgramContext : BunitContext
+{
+    protected HttpClient Server { get; } = CmsServerHost.Start();
+
+    protected ProgramContext()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        var configuration = new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["HostUrl"] = "http://localhost/", ["Version"] = "test" })
+            .Build();
+        // bUnit's placeholders would stand in for the authorization services Program registers.
+        Services.RemoveAll<IAuthorizationService>();
+        Services.RemoveAll<IAuthorizationPolicyProvider>();
+        DORRIMEX.CMS.Client.Program.AddServices(Services, configuration);
+        Services.AddSingleton<IConfiguration>(configuration);
+        Services.AddSingleton<LazyAssemblyLoader>();
+        Services.AddScoped(_ => Server);
+        JSInterop.Setup<string>("eval", "document.cookie").SetResult("Session-Id=" + Server.DefaultRequestHeaders.GetValues("Session-Id").Single());
+
+        Website.CurrentIsoLanguage = "en";
+        Website.WebPage = new WebPage { Catalog = new Catalog(), Page = new CatalogPage { Widgets = [] } };
+        Services.GetRequiredService<IStringLocalizerFactory>().Create("", "");
+    }
+
+    protected IWebsiteService Website => Services.GetRequiredService<IWebsiteService>();
+
+    /// <summary>Signs the session in at the stand-in, as an earlier visit would have.</summary>
+    protected void SignIn(string email = "alice@example.com", string password = "Password123!") =>
+        Server.PostAsJsonAsync("/api/Account/LogIn", new { email, password, keepLoggedIn = false }).Result.EnsureSuccessStatusCode();
+}
