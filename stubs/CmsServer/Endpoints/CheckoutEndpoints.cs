@@ -1,8 +1,11 @@
-// Stand-in for the CMS server, which is not in the tree: /api/Checkout (orders built from the
-// basket, delivery, addresses, discount codes, gift recipients, confirmation).
+// Stand-in for the CMS server, which is not in the tree: /api/Checkout (the summary's
+// recommendations, orders built from the basket, delivery, addresses, discount codes, gift
+// recipients, confirmation).
 using CmsServer.Model;
+using DORRIMEX.CMS.Common.DTOs.Catalog;
 using DORRIMEX.CMS.Common.DTOs.Checkout;
 using DORRIMEX.CMS.Common.DTOs.Consumer;
+using DORRIMEX.CMS.Common.DTOs.Product;
 using DORRIMEX.CMS.Common.Enumerations;
 using Microsoft.AspNetCore.Mvc;
 
@@ -16,10 +19,16 @@ public static class CheckoutEndpoints
         {
             lock (store.Sync)
             {
+                var s = store.Session(ctx);
+                // Recommended: the optional extras of the basket's products that are not in it yet.
+                var extras = s.Basket.Lines.SelectMany(l => l.Product.OptionalExtras).Distinct()
+                    .Where(id => s.Basket.Lines.All(l => l.Product.ItemId != id)).Select(store.FindProduct).Where(p => p?.Price != null)
+                    .Select(p => new ProductInfoDTO { BaseProductId = p.BaseProductId ?? p.ItemId, Name = p.Name, Category = p.Category, Description = p.Description, CurrencyCode = p.CurrencyCode, Variants = new() { store.VariantDto(p) } })
+                    .ToList();
                 return Results.Json(new SummaryDTO
                 {
-                    RecommendProducts = new(),
-                    DataProtectionOptions = AccountEndpoints.ProtectionOptions(store, store.Session(ctx).Customer),
+                    RecommendProducts = extras.Count == 0 ? new() : new() { new CollectionDTO { Name = "You may also like", Products = extras } },
+                    DataProtectionOptions = AccountEndpoints.ProtectionOptions(store, s.Customer),
                     Prerequisites = store.Data.Prerequisites.Select(p => new SummaryDTO.PrerequisiteDTO { Text = p.Text, Order = p.Order }).ToList()
                 });
             }

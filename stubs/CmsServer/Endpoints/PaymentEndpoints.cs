@@ -65,10 +65,15 @@ public static class PaymentEndpoints
             }
         });
 
-        app.MapPost("/api/Payment/Authenticate/{id:guid}", (Guid id, ThreeDDDCResponseDTO ddc, Store store) =>
+        // Step 2: every card is challenged (3-D Secure), so the flow goes through Verify.
+        app.MapPost("/api/Payment/Authenticate/{id:guid}", (Guid id, ThreeDDDCResponseDTO ddc, HttpContext ctx, Store store) =>
         {
             lock (store.Sync)
-                return store.CardRequests.ContainsKey(id) ? Results.Json(new AuthenticatePaymentResponseDTO { Outcome = "authenticated" }) : Results.NotFound();
+                return store.CardRequests.ContainsKey(id) ? Results.Json(new AuthenticatePaymentResponseDTO
+                {
+                    Outcome = "challenged",
+                    Challenge = new ChallengeDTO { Reference = id.ToString("N"), Jwt = id.ToString("N"), Url = $"{ctx.Request.Scheme}://{ctx.Request.Host}/cardprovider/challenge" }
+                }) : Results.NotFound();
         });
 
         app.MapPost("/api/Payment/Verify/{id:guid}", (Guid id, ChallengeResponseDTO challenge, Store store) =>
@@ -95,5 +100,15 @@ public static class PaymentEndpoints
         app.MapPost("/cardprovider/ddc", (HttpContext ctx) => Results.Content(
             "<!DOCTYPE html><html><body><script>parent.postMessage(JSON.stringify({ MessageType: 'profile.completed', SessionId: '" +
             Guid.NewGuid() + "', Status: true }), '*');</script></body></html>", "text/html"));
+
+        // The challenge page, posted JWT and MD (the shop's origin) in the modal's iframe: the
+        // customer passes at once and the shop's page is told the transaction and MD back.
+        app.MapPost("/cardprovider/challenge", async (HttpContext ctx) =>
+        {
+            var form = await ctx.Request.ReadFormAsync();
+            var md = System.Text.Json.JsonSerializer.Serialize(form["MD"].ToString());
+            return Results.Content("<!DOCTYPE html><html><body><p>Card provider stand-in: challenge passed.</p><script>parent.postMessage(JSON.stringify({ TransactionId: '" +
+                Guid.NewGuid() + "', MD: " + md + " }), " + md + ");</script></body></html>", "text/html");
+        });
     }
 }

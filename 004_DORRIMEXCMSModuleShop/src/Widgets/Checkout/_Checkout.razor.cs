@@ -294,8 +294,7 @@ namespace DORRIMEX.CMS.Module.Shop.Widgets.Checkout
                 if (_checkout != null)
                 {
                     // The subscription is kept for the life of the component and removed in
-                    // Dispose. Any replacement of _checkout below keeps the handler on the first
-                    // instance only.
+                    // Dispose. Reload moves it to each new instance of _checkout.
                     _checkout.OnRefreshAmountOutstanding += OnRefreshAmountOutstanding;
                 }
             }
@@ -303,16 +302,30 @@ namespace DORRIMEX.CMS.Module.Shop.Widgets.Checkout
             _loading = false;
         }
 
+        /// <summary>
+        /// Loads the checkout again; the amount refresh handler moves to the new instance, whose
+        /// payment methods raise it.
+        /// </summary>
+        private async Task Reload()
+        {
+            _checkout.OnRefreshAmountOutstanding -= OnRefreshAmountOutstanding;
+            _checkout = await CheckoutService.GetCheckout(_checkout.OrderId);
+            if (_checkout != null)
+            {
+                _checkout.OnRefreshAmountOutstanding += OnRefreshAmountOutstanding;
+            }
+        }
+
         private async Task OnDiscountCodeApplied()
         {
             // Reloads the whole checkout so totals and applied codes reflect the new code. A null
             // result makes the next render show the error message.
-            _checkout = await CheckoutService.GetCheckout(_checkout.OrderId);
+            await Reload();
         }
 
         private async Task OnDeliveryOptionSelected(DeliveryOptionDTO deliveryOption)
         {
-            _checkout = await CheckoutService.GetCheckout(_checkout.OrderId);
+            await Reload();
             StateHasChanged();
         }
 
@@ -348,7 +361,7 @@ namespace DORRIMEX.CMS.Module.Shop.Widgets.Checkout
         /// </summary>
         protected async void OnRefreshAmountOutstanding(object sender, EventArgs e)
         {
-            _checkout = await CheckoutService.GetCheckout(_checkout.OrderId);
+            await Reload();
             StateHasChanged();
         }
 

@@ -83,6 +83,7 @@ namespace DORRIMEX.CMS.Client
 
             // The validators FluentValidationValidator finds by the edited model's type.
             services.AddScoped<IValidator<AddressDTO>, AddressValidator>();
+            services.AddScoped<IValidator<DORRIMEX.CMS.Common.DTOs.Checkout.CheckoutDTO>, CheckoutDTOValidator>();
             services.AddScoped<IValidator<CheckInParticipantDTO>, CheckInParticipantValidator>();
             services.AddScoped<IValidator<ClubDTO>, ClubRegisterValidator>();
             services.AddScoped<IValidator<LoginRequestDTO>, LoginRequestDTOValidator>();
