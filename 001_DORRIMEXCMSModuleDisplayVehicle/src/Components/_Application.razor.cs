@@ -128,7 +128,7 @@ public class _Application : ComponentBase, IDisposable
     {
         // The basket arrives through OnBasketUpdated rather than the return value, so _basket is
         // set by the handler.
-        await BasketService.GetBasketExt(initializing: true);
+        await BasketService.GetBasketExt(true);
 
         // The loading spinner is replaced only after the initial basket fetch completes.
         _loading = false;

@@ -27,7 +27,7 @@ namespace DORRIMEX.CMS.Common.Interfaces
         /// Finds a group by its numeric club code within the event.
         /// </summary>
         Task<
-            GroupDTO> GetGroupFromCode(Guid eventID, uint clubCode);
+            GroupDTO> GetGroupFromCode(Guid eventId, uint code);
 
         Task NotifyRefreshVehicles();
 
