@@ -212,8 +212,8 @@ public static partial class CmsServerApp
             }
         });
 
-        // The vehicle's approved packages go into the basket at the group's price, each with the
-        // offered admission ticket beneath it when asked for.
+        // The vehicle's approved packages go into the basket at the group's price, with the offered
+        // admission ticket when asked for (its own line: the basket total counts top-level lines).
         app.MapPost("/api/Basket/AddPackage/{eventId:guid}", (Guid eventId, VehicleApplicationDTO package, HttpContext ctx, Store store) =>
         {
             lock (store.Sync)
@@ -254,7 +254,7 @@ public static partial class CmsServerApp
                     {
                         s.Basket.Lines.Add(new Line
                         {
-                            Id = Guid.NewGuid(), ParentId = line.Id, Product = store.FindProduct(ticket.ItemId), Quantity = 1,
+                            Id = Guid.NewGuid(), Product = store.FindProduct(ticket.ItemId), Quantity = 1,
                             UnitPrice = ticket.UnitPriceIncVat, OrigUnitPrice = ticket.OrigUnitPriceIncVat, PriceReductionDesc = ticket.PriceReductionDesc,
                             Info = new() { new AdditionalInfoDTO { Type = eAdditionalInfoType.DisableQuantity, Name = "DisableQuantity", Value = "true" } }
                         });

@@ -98,6 +98,7 @@ namespace DORRIMEX.CMS.Client
             services.AddScoped<ClientAuthenticationStateProvider>();
             services.AddScoped<AuthenticationStateProvider>(provider => provider.GetRequiredService<ClientAuthenticationStateProvider>());
 
+            services.AddAuthorizationCore();
             services.AddCascadingAuthenticationState();
         }
     }
