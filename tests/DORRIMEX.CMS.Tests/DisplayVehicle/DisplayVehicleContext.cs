@@ -1,0 +1,83 @@
+using System.Net.Http.Json;
+using Bunit;
+using DORRIMEX.CMS.Client;
+using DORRIMEX.CMS.Tests.Support;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.WebAssembly.Services;
+using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+
+namespace DORRIMEX.CMS.Tests.DisplayVehicle;
+
+/// <summary>
+/// The program as it starts (App with Program's services) on the CMS server stand-in, its browser
+/// cookie holding the session of a signed-in customer (alice, who runs the Classic Owners Club).
+/// </summary>
+public abstract class DisplayVehicleContext : BunitContext, IAsyncLifetime
+{
+    protected const string EventId = "d1000000-0000-0000-0000-000000000001";
+    protected const string ApplyPage = "/display-vehicle/classic-car-weekend/apply";
+    protected readonly HttpClient Server;
+
+    protected DisplayVehicleContext()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        var configuration = new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["HostUrl"] = "http://localhost/", ["Version"] = "test" })
+            .Build();
+        // bUnit's authorization placeholders out, so Program's AddAuthorizationCore takes effect.
+        Services.RemoveAll<IAuthorizationService>();
+        Services.RemoveAll<IAuthorizationPolicyProvider>();
+        DORRIMEX.CMS.Client.Program.AddServices(Services, configuration);
+        Services.AddSingleton<IConfiguration>(configuration);
+        Services.AddSingleton<LazyAssemblyLoader>();
+        Server = CmsServerHost.Start();
+        var session = Server.DefaultRequestHeaders.GetValues("Session-Id").Single();
+        JSInterop.Setup<string>("eval", "document.cookie").SetResult("Session-Id=" + session);
+        Services.AddScoped(_ => Server);
+    }
+
+    public async Task InitializeAsync() =>
+        (await Server.PostAsJsonAsync("/api/Account/LogIn", new { email = "alice@example.com", password = "Password123!" })).EnsureSuccessStatusCode();
+
+    Task IAsyncLifetime.DisposeAsync() => Task.CompletedTask;
+
+    /// <summary>Opens the address as the browser would, and waits until the text shows.</summary>
+    protected IRenderedComponent<App> Open(string url, string waitFor)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(url);
+        var app = Render<App>();
+        Shows(app, waitFor);
+        return app;
+    }
+
+    protected static void Shows(IRenderedComponent<App> app, string text) =>
+        app.WaitForAssertion(() => Assert.Contains(text, app.Markup), TimeSpan.FromSeconds(10));
+
+    /// <summary>
+    /// Clicks the first element of the selector whose text holds the given text; again on the next
+    /// render when the page was still rendering (the element's handler already replaced).
+    /// </summary>
+    protected static void Click(IRenderedComponent<App> app, string selector, string text) =>
+        app.WaitForAssertion(() => app.FindAll(selector).First(e => e.TextContent.Contains(text)).Click(), TimeSpan.FromSeconds(10));
+
+    /// <summary>Changes the value of the selector's element, again on the next render as Click does.</summary>
+    protected static void Set(IRenderedComponent<App> app, string selector, string value) =>
+        app.WaitForAssertion(() => app.Find(selector).Change(value), TimeSpan.FromSeconds(10));
+
+    protected static void Submit(IRenderedComponent<App> app) =>
+        app.WaitForAssertion(() => app.Find("form").Submit(), TimeSpan.FromSeconds(10));
+
+    /// <summary>Selects the group in the garage's list of groups.</summary>
+    protected static void ChooseGroup(IRenderedComponent<App> app, string group) =>
+        app.WaitForAssertion(() => app.FindAll(".display-package-options .option").First(o => o.TextContent.Contains(group)).QuerySelector("a.button").Click(), TimeSpan.FromSeconds(10));
+
+    /// <summary>A vehicle put in the garage through the stand-in, as the vehicle form does.</summary>
+    protected async Task<Guid> AddVehicle(string registration, string make, string model)
+    {
+        var response = await Server.PostAsJsonAsync("/api/DisplayCar/UpdateVehicle", new { registration, make, model });
+        return (await response.Content.ReadFromJsonAsync<DORRIMEX.CMS.Common.DTOs.DisplayCar.DisplayVehicleDTO>()).Id.Value;
+    }
+}
