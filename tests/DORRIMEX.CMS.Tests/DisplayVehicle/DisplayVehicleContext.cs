@@ -3,41 +3,18 @@ using Bunit;
 using DORRIMEX.CMS.Client;
 using DORRIMEX.CMS.Tests.Support;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.WebAssembly.Services;
-using Microsoft.Extensions.Configuration;
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace DORRIMEX.CMS.Tests.DisplayVehicle;
 
 /// <summary>
-/// The program as it starts (App with Program's services) on the CMS server stand-in, its browser
-/// cookie holding the session of a signed-in customer (alice, who runs the Classic Owners Club).
+/// The program as it starts (App on Program's services and the stand-in), signed in as alice, who
+/// runs the Classic Owners Club.
 /// </summary>
-public abstract class DisplayVehicleContext : BunitContext, IAsyncLifetime
+public abstract class DisplayVehicleContext : ProgramContext, IAsyncLifetime
 {
     protected const string EventId = "d1000000-0000-0000-0000-000000000001";
     protected const string ApplyPage = "/display-vehicle/classic-car-weekend/apply";
-    protected readonly HttpClient Server;
-
-    protected DisplayVehicleContext()
-    {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        var configuration = new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string> { ["HostUrl"] = "http://localhost/", ["Version"] = "test" })
-            .Build();
-        // bUnit's authorization placeholders out, so Program's AddAuthorizationCore takes effect.
-        Services.RemoveAll<IAuthorizationService>();
-        Services.RemoveAll<IAuthorizationPolicyProvider>();
-        DORRIMEX.CMS.Client.Program.AddServices(Services, configuration);
-        Services.AddSingleton<IConfiguration>(configuration);
-        Services.AddSingleton<LazyAssemblyLoader>();
-        Server = CmsServerHost.Start();
-        var session = Server.DefaultRequestHeaders.GetValues("Session-Id").Single();
-        JSInterop.Setup<string>("eval", "document.cookie").SetResult("Session-Id=" + session);
-        Services.AddScoped(_ => Server);
-    }
 
     public async Task InitializeAsync() =>
         (await Server.PostAsJsonAsync("/api/Account/LogIn", new { email = "alice@example.com", password = "Password123!" })).EnsureSuccessStatusCode();
