@@ -115,16 +115,31 @@ public class TrackEntryTests : ProgramContext
         page.WaitForAssertion(() => Assert.Empty(page.FindAll("form")));
         Assert.Equal(["Additional driver", "Live timing"], page.FindAll(".track-entry-optional-extras .name").Select(n => n.TextContent));
 
-        page.FindAll(".track-entry-optional-extras .button-container a.button")[0].Click();
-        page.FindAll(".reveal input[type=text]")[0].Change("Max");
-        page.FindAll(".reveal input[type=text]")[1].Change("Hill");
-        page.FindAll(".reveal a.button").Last().Click();
+        Act(page, () => page.FindAll(".track-entry-optional-extras .button-container a.button")[0].Click());
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".reveal input[type=text]").Count));
+        Act(page, () => page.FindAll(".reveal input[type=text]")[0].Change("Max"));
+        Act(page, () => page.FindAll(".reveal input[type=text]")[1].Change("Hill"));
+        Act(page, () => page.FindAll(".reveal a.button").Last().Click());
         SeesToast("Product added to basket");
 
         var place = Get<BasketDTO>("/api/Basket/Get").ItemGroups.Single().Items.Single();
         Assert.Equal("Lewis Hill", place.AdditionalInfoEx.Single(i => i.Type == eAdditionalInfoType.Driver).Value);
         Assert.Equal("Porsche Cayman", place.AdditionalInfoEx.Single(i => i.Type == eAdditionalInfoType.Vehicle).Value);
         Assert.Equal("Max Hill", place.ChildItems.Single().AdditionalInfoEx.Single(i => i.Type == eAdditionalInfoType.EntryName).Value);
+    }
+
+    [Fact]
+    public void Summary_of_a_Navarra_booking_goes_on_to_the_insurance()
+    {
+        SignIn();
+        BookNavarraPlace();
+        var summary = Render<_Summary>(p => p.Add(c => c.Widget, new PageWidget()));
+        summary.WaitForElement(".cell.large-7 a.button.success");
+        Act(summary, () => summary.Find(".cell.large-7 a.button.success").Click());
+        Act(summary, () => summary.Find(".reveal input[type=checkbox]").Change(true));
+        Act(summary, () => summary.Find(".reveal a.button").Click());
+
+        summary.WaitForAssertion(() => Assert.EndsWith("/insurance", Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
@@ -260,7 +275,7 @@ public class TrackEntryTests : ProgramContext
         manage.WaitForElement("section.questions");
 
         Button(manage, "Save").Click();
-        Assert.Equal(3, manage.FindAll(".validation-errors li").Count);
+        manage.WaitForAssertion(() => Assert.Equal(3, manage.FindAll(".validation-errors li").Count));
         Assert.Empty(Store.OrderGroupAnswers);
 
         manage.Find("section.questions input[type=text]").Change("Acme");
