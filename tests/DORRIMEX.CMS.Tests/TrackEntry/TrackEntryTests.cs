@@ -268,30 +268,38 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
-    public void SelreDor_order_asks_the_mandatory_answers_and_swaps_dragged_participants()
+    public void SelreDor_order_asks_the_mandatory_answers_and_moves_dragged_participants_and_spectators()
     {
         SignIn();
         var manage = Render<SelreDor._OrderManage>(p => p.Add(c => c.OrderGroupId, Guid.Parse(SelreDorOrder)));
         manage.WaitForElement("section.questions");
 
-        Button(manage, "Save").Click();
+        Act(manage, () => Button(manage, "Save").Click());
         manage.WaitForAssertion(() => Assert.Equal(3, manage.FindAll(".validation-errors li").Count));
         Assert.Empty(Store.OrderGroupAnswers);
 
-        manage.Find("section.questions input[type=text]").Change("Acme");
-        manage.FindAll(".switch-nullable a").First(a => a.TextContent == "No").Click();
-        manage.Find("section.questions select").Change("Fish");
-        Button(manage, "Save").Click();
+        Act(manage, () => manage.Find("section.questions input[type=text]").Change("Acme"));
+        Act(manage, () => manage.FindAll(".switch-nullable a").First(a => a.TextContent == "No").Click());
+        Act(manage, () => manage.Find("section.questions select").Change("Fish"));
+        Act(manage, () => Button(manage, "Save").Click());
         SeesToast("Saved successfully");
         Assert.Equal(["Acme", "No", "Fish", null, null], Store.OrderGroupAnswers[Guid.Parse(SelreDorOrder)].Select(q => q.Answer));
 
-        Button(manage, "Move Participants between groups").Click();
+        Act(manage, () => Button(manage, "Move Participants between groups").Click());
         IElement Draggable(string name) => manage.FindAll(".participant-info[draggable=true]").First(d => d.QuerySelector("input").GetAttribute("value").StartsWith(name));
-        Draggable("Mark").DragStart();
-        Draggable("Dave").Drop();
+        Act(manage, () => Draggable("Mark").DragStart());
+        Act(manage, () => Draggable("Dave").Drop());
 
         manage.WaitForAssertion(() => Assert.Equal(["Morning session: Alice, Dave", "Afternoon session: Mark"],
             Order(SelreDorOrder).Events.Single().Groups.Select(g => g.Name + ": " + string.Join(", ", g.Slots.Select(s => s.MainParticipant.Firstname)))));
+        manage.WaitForAssertion(() => Assert.Contains("Mark", manage.FindAll(".group")[1].InnerHtml));
+
+        Act(manage, () => Button(manage, "Cancel Move Mode").Click());
+        Act(manage, () => Button(manage, "Move Spectators between groups").Click());
+        Act(manage, () => Draggable("Jane").DragStart());
+        Act(manage, () => manage.FindAll(".drop-area")[1].Drop());
+        manage.WaitForAssertion(() => Assert.Equal("Mark", Order(SelreDorOrder).Events.Single().Groups[1].Slots
+            .Single(s => s.AdditionalParticipants.Any(p => p.Firstname == "Jane")).MainParticipant.Firstname));
     }
 
     [Fact]
