@@ -237,9 +237,12 @@ public class TrackEntryTests : ProgramContext
             checkIn.FindAll("#AddressLine1")[n].Change("1 Meadow Lane");
             checkIn.FindAll("#AddressPostcode")[n].Change("NS1 4AB");
         }
-        checkIn.Find("a.button.large").Click();
-        checkIn.WaitForAssertion(() => Assert.Equal(["You must agree to the participant declartion"],
-            checkIn.FindAll(".validation-errors .validation-message").Select(m => m.TextContent)));
+        // The lookups hand their address to the form once their country is set, which may come late.
+        checkIn.WaitForAssertion(() =>
+        {
+            checkIn.Find("a.button.large").Click();
+            Assert.Equal(["You must agree to the participant declartion"], checkIn.FindAll(".validation-errors .validation-message").Select(m => m.TextContent));
+        });
 
         checkIn.Find("#chkAgree").Change(true);
         checkIn.Find("a.button.large").Click();
