@@ -90,11 +90,14 @@ public class MyAccountTests : ProgramContext
     {
         var page = Open("Address Book");
         page.WaitForElements("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click();
-        page.Find("#AddressNickname").Change("Work");
         page.WaitForAssertion(() => Assert.Contains("United Kingdom", page.Find(".country-select").TextContent), TimeSpan.FromSeconds(10));
-        var lookup = page.Find("input[placeholder^='Start typing']");
-        lookup.Input("Meadow Garage");
-        lookup.KeyUp();
+        page.InvokeAsync(() => page.Find("#AddressNickname").Change("Work")).Wait();
+        page.InvokeAsync(() =>
+        {
+            var lookup = page.Find("input[placeholder^='Start typing']");
+            lookup.Input("Meadow Garage");
+            lookup.KeyUp();
+        }).Wait();
         page.WaitForElements(".address-lookup-results li", TimeSpan.FromSeconds(10)).Single(li => li.TextContent.Contains("5 Meadow Lane")).Click();
         page.WaitForAssertion(() => Assert.Contains("5 Meadow Lane", page.Find(".looked-up-address").TextContent), TimeSpan.FromSeconds(10));
         page.Find("form").Submit();
