@@ -21,16 +21,16 @@ public class LoginTests : ProgramContext
     {
         Website.WebPage.Page.Widgets.Add(new PageWidget { Template = "Shared._BasicNoMarkup", Html = "<p class=\"news\">Members' news</p>" });
         var page = Render<_Basic_NeedsAuth>(p => p.Add(c => c.PageUrl, "/members"));
-        page.WaitForElement("#username", TimeSpan.FromSeconds(10));
+        page.WaitForElement("#username");
         return page;
     }
 
     private static void LogIn(IRenderedComponent<_Basic_NeedsAuth> page, string email, string password, bool keep = false)
     {
-        page.Find("#username").Change(email);
-        page.Find("input[type=password]").Input(password);
-        page.Find("#rememberMe").Change(keep);
-        page.FindAll("a.button.primary").Single(a => a.TextContent.Contains("Log in")).Click();
+        Act(page, () => page.Find("#username").Change(email));
+        Act(page, () => page.Find("input[type=password]").Input(password));
+        Act(page, () => page.Find("#rememberMe").Change(keep));
+        Act(page, () => page.FindAll("a.button.primary").Single(a => a.TextContent.Contains("Log in")).Click());
     }
 
     [Fact]
@@ -40,7 +40,7 @@ public class LoginTests : ProgramContext
 
         LogIn(page, "alice@example.com", "Password123!", keep: true);
 
-        page.WaitForElement(".news", TimeSpan.FromSeconds(10));
+        page.WaitForElement(".news");
         Assert.Empty(page.FindAll("#username"));
         // The session cookie written from the stand-in's answer lasts 30 days.
         Assert.Contains(JSInterop.Invocations["eval"], i => i.Arguments[0] is string s && s.Contains("max-age=2592000"));
@@ -54,7 +54,7 @@ public class LoginTests : ProgramContext
 
         LogIn(page, "alice@example.com", "password123");
 
-        page.WaitForAssertion(() => Assert.Equal("Your email address or password is incorrect", page.Find("p.error").TextContent), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal("Your email address or password is incorrect", page.Find("p.error").TextContent));
         Assert.Equal("Your email address or password is incorrect", toast.Find(".toast p").TextContent);
         Assert.Empty(page.FindAll(".news"));
     }
@@ -65,11 +65,12 @@ public class LoginTests : ProgramContext
         var toast = Render<_Toast>();
         var page = MembersPage();
 
-        page.Find("a.button.secondary").Click();
-        page.WaitForElement(".reveal #email").Change("bob@example.com");
-        page.FindAll(".reveal a.button").Single(a => a.TextContent == "Send me a reset link").Click();
+        Act(page, () => page.Find("a.button.secondary").Click());
+        page.WaitForElement(".reveal #email");
+        Act(page, () => page.Find(".reveal #email").Change("bob@example.com"));
+        Act(page, () => page.FindAll(".reveal a.button").Single(a => a.TextContent == "Send me a reset link").Click());
 
-        toast.WaitForAssertion(() => Assert.StartsWith("If an account exists for that address", toast.Find(".toast p").TextContent), TimeSpan.FromSeconds(10));
+        toast.WaitForAssertion(() => Assert.StartsWith("If an account exists for that address", toast.Find(".toast p").TextContent));
         Assert.Contains(Store.ResetTokens.Values, t => t.Customer.Email == "bob@example.com" && t.ReturnUrl == Services.GetRequiredService<NavigationManager>().Uri);
     }
 
@@ -81,10 +82,11 @@ public class LoginTests : ProgramContext
         Services.GetRequiredService<NavigationManager>().NavigateTo("/reset-password?token=" + token);
 
         var reset = Render<_ResetPassword>(p => p.Add(c => c.Widget, new PageWidget()));
-        reset.WaitForElement("input[type=password]", TimeSpan.FromSeconds(10)).Input("BobsNewPass1");
-        reset.Find("form").Submit();
+        reset.WaitForElement("input[type=password]");
+        Act(reset, () => reset.Find("input[type=password]").Input("BobsNewPass1"));
+        Act(reset, () => reset.Find("form").Submit());
 
-        reset.WaitForAssertion(() => Assert.Equal("http://localhost/members", reset.FindAll("a.button").Single(a => a.TextContent == "Return").GetAttribute("href")), TimeSpan.FromSeconds(10));
+        reset.WaitForAssertion(() => Assert.Equal("http://localhost/members", reset.FindAll("a.button").Single(a => a.TextContent == "Return").GetAttribute("href")));
         var login = await Server.PostAsJsonAsync("/api/Account/LogIn", new { email = "bob@example.com", password = "BobsNewPass1" });
         Assert.Equal(HttpStatusCode.OK, login.StatusCode);
     }
@@ -96,7 +98,7 @@ public class LoginTests : ProgramContext
 
         var reset = Render<_ResetPassword>(p => p.Add(c => c.Widget, new PageWidget()));
 
-        reset.WaitForAssertion(() => Assert.Contains("Your link seems to be invalid", reset.Markup), TimeSpan.FromSeconds(10));
+        reset.WaitForAssertion(() => Assert.Contains("Your link seems to be invalid", reset.Markup));
         Assert.Empty(reset.FindAll("form"));
     }
 }

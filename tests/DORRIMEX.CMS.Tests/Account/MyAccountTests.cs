@@ -26,24 +26,25 @@ public class MyAccountTests : ProgramContext
     private IRenderedComponent<_MyAccount> Open(string tab)
     {
         var page = Render<_MyAccount>(p => p.Add(c => c.Widget, new MyAccount { RegisterInfo = new RegisterInfo() }));
-        page.WaitForElement(".menu-nav", TimeSpan.FromSeconds(10));
-        page.FindAll(".menu-nav a").First(a => a.TextContent == tab).Click();
+        page.WaitForElement(".menu-nav");
+        Act(page, () => page.FindAll(".menu-nav a").First(a => a.TextContent == tab).Click());
         return page;
     }
 
     private void SeesToast(string text) =>
-        _toast.WaitForAssertion(() => Assert.Equal(text, _toast.Find(".toast p").TextContent), TimeSpan.FromSeconds(10));
+        _toast.WaitForAssertion(() => Assert.Equal(text, _toast.Find(".toast p").TextContent));
 
     [Fact]
     public void Details_saved_are_shown_again()
     {
         var page = Open("My Details");
-        page.WaitForElement("#contactNo").Change("07700 900111");
-        page.Find("form").Submit();
+        page.WaitForElement("#contactNo");
+        Act(page, () => page.Find("#contactNo").Change("07700 900111"));
+        Act(page, () => page.Find("form").Submit());
         SeesToast("Details Saved");
 
         var again = Open("My Details");
-        again.WaitForAssertion(() => Assert.Equal("07700 900111", again.Find("#contactNo").GetAttribute("value")), TimeSpan.FromSeconds(10));
+        again.WaitForAssertion(() => Assert.Equal("07700 900111", again.Find("#contactNo").GetAttribute("value")));
     }
 
     [Fact]
@@ -59,9 +60,9 @@ public class MyAccountTests : ProgramContext
             p.FindAll("label").Where(l => l.TextContent == "Order No:").Select(l => l.ParentElement.TextContent.Replace("Order No:", "").Trim()).ToArray();
 
         var page = Open("My Orders");
-        page.WaitForAssertion(() => Assert.Equal(["100006", "100005", "100004", "100003", "100002"], OrderNumbers(page)), TimeSpan.FromSeconds(10));
-        page.FindAll(".content a.button").Single(a => a.TextContent == "2").Click();
-        page.WaitForAssertion(() => Assert.Equal(["100001"], OrderNumbers(page)), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(["100006", "100005", "100004", "100003", "100002"], OrderNumbers(page)));
+        Act(page, () => page.FindAll(".content a.button").Single(a => a.TextContent == "2").Click());
+        page.WaitForAssertion(() => Assert.Equal(["100001"], OrderNumbers(page)));
     }
 
     [Fact]
@@ -70,10 +71,10 @@ public class MyAccountTests : ProgramContext
         var page = Open("Change Password");
         void Change(string old, string @new)
         {
-            var fields = page.WaitForElements("input[type=password]");
-            fields[0].Input(old);
-            fields[1].Input(@new);
-            page.Find("form").Submit();
+            page.WaitForElements("input[type=password]");
+            Act(page, () => page.FindAll("input[type=password]")[0].Input(old));
+            Act(page, () => page.FindAll("input[type=password]")[1].Input(@new));
+            Act(page, () => page.Find("form").Submit());
         }
 
         Change("NotMyPassword1", "NewPassword456");
@@ -89,8 +90,9 @@ public class MyAccountTests : ProgramContext
     public void Address_book_adds_from_the_lookup_makes_it_default_and_deletes_the_old_one()
     {
         var page = Open("Address Book");
-        page.WaitForElements("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click();
-        page.WaitForAssertion(() => Assert.Contains("United Kingdom", page.Find(".country-select").TextContent), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
+        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
+        page.WaitForAssertion(() => Assert.Contains("United Kingdom", page.Find(".country-select").TextContent));
         page.InvokeAsync(() => page.Find("#AddressNickname").Change("Work")).Wait();
         page.InvokeAsync(() =>
         {
@@ -98,19 +100,20 @@ public class MyAccountTests : ProgramContext
             lookup.Input("Meadow Garage");
             lookup.KeyUp();
         }).Wait();
-        page.WaitForElements(".address-lookup-results li", TimeSpan.FromSeconds(10)).Single(li => li.TextContent.Contains("5 Meadow Lane")).Click();
-        page.WaitForAssertion(() => Assert.Contains("5 Meadow Lane", page.Find(".looked-up-address").TextContent), TimeSpan.FromSeconds(10));
-        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".address-lookup-results li"), li => li.TextContent.Contains("5 Meadow Lane")));
+        Act(page, () => page.FindAll(".address-lookup-results li").Single(li => li.TextContent.Contains("5 Meadow Lane")).Click());
+        page.WaitForAssertion(() => Assert.Contains("5 Meadow Lane", page.Find(".looked-up-address").TextContent));
+        Act(page, () => page.Find("form").Submit());
         SeesToast("Successfully saved address");
 
         AngleSharp.Dom.IElement Card(string name) => page.FindAll(".address-book-address").Single(c => c.QuerySelector(".nick-name").TextContent.StartsWith(name));
         AngleSharp.Dom.IElement Button(string name, string text) => Card(name).QuerySelectorAll("a.button").Single(a => a.TextContent.Contains(text));
-        page.WaitForAssertion(() => Button("Work", "Make Default").Click(), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Act(page, () => Button("Work", "Make Default").Click()));
         SeesToast("Default Address changed");
-        page.WaitForAssertion(() => Button("Home", "Delete").Click(), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Act(page, () => Button("Home", "Delete").Click()));
         SeesToast("Address removed");
 
-        page.WaitForAssertion(() => Assert.Equal("Work (DEFAULT)", page.Find(".address-book-address .nick-name").TextContent), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal("Work (DEFAULT)", page.Find(".address-book-address .nick-name").TextContent));
         Assert.Single(page.FindAll(".address-book-address"));
     }
 
@@ -118,22 +121,23 @@ public class MyAccountTests : ProgramContext
     public void Contact_preferences_toggled_and_saved_are_kept()
     {
         var page = Open("Contact Preferences");
-        var sms = page.WaitForElements("label", TimeSpan.FromSeconds(10)).Single(l => l.TextContent == "SMS").GetAttribute("for");
-        page.Find("#" + sms).Change(true);
-        page.FindAll("a.button").Single(a => a.TextContent == "Save Changes").Click();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("label"), l => l.TextContent == "SMS"));
+        var sms = page.FindAll("label").Single(l => l.TextContent == "SMS").GetAttribute("for");
+        Act(page, () => page.Find("#" + sms).Change(true));
+        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent == "Save Changes").Click());
         SeesToast("Contact Preferences Saved");
 
         var again = Open("Contact Preferences");
-        again.WaitForAssertion(() => Assert.True(again.Find("#" + sms).HasAttribute("checked")), TimeSpan.FromSeconds(10));
+        again.WaitForAssertion(() => Assert.True(again.Find("#" + sms).HasAttribute("checked")));
     }
 
     [Fact]
     public void Vouchers_and_credits_show_hers()
     {
         var page = Open("My Vouchers");
-        page.WaitForAssertion(() => Assert.Contains("GIFT-1001", page.Markup), TimeSpan.FromSeconds(10));
-        page.FindAll(".menu-nav a").First(a => a.TextContent == "My Credits").Click();
-        page.WaitForAssertion(() => Assert.Contains("Refund credit", page.Markup), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Contains("GIFT-1001", page.Markup));
+        Act(page, () => page.FindAll(".menu-nav a").First(a => a.TextContent == "My Credits").Click());
+        page.WaitForAssertion(() => Assert.Contains("Refund credit", page.Markup));
         Assert.Contains("£30.00", page.Markup);
     }
 
@@ -146,7 +150,8 @@ public class MyAccountTests : ProgramContext
         Assert.True((await Server.SendAsync(otherDevice)).IsSuccessStatusCode);
 
         var page = Open("Logout");
-        page.WaitForElements("a.button").Single(a => a.TextContent.Contains("all your devices")).Click();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("all your devices")));
+        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("all your devices")).Click());
 
         async Task<string> OtherSession()
         {

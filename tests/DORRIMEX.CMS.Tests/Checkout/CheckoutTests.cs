@@ -22,8 +22,8 @@ public class CheckoutTests : CheckoutContext
         step.Find("a.button").Click();
         step.WaitForAssertion(() => Assert.Equal("Sorry, this promotion code is not valid for your order", step.Find("p.text-warning").TextContent));
 
-        step.Find("input").Change("SUMMER10");
-        step.Find("a.button").Click();
+        Act(step, () => step.Find("input").Change("SUMMER10"));
+        Act(step, () => step.Find("a.button").Click());
         toast.WaitForAssertion(() => Assert.Equal("Promotion code SUMMER10 applied", toast.Find(".toast p").TextContent));
         step.WaitForAssertion(() => Assert.True(applied));
         Assert.Equal(45m, Load(orderId).AmountOutstanding);
@@ -75,9 +75,9 @@ public class CheckoutTests : CheckoutContext
         methods.FindAll("a.button").Single(a => a.TextContent == "Use Credit").Click();
         methods.WaitForAssertion(() => Assert.Equal(45m, checkout.AmountOutstanding));
 
-        methods.FindAll("a.title").Single(a => a.TextContent.Contains("Voucher")).Click();
-        methods.Find("input[placeholder='Voucher Code']").Change("GIFT-1001");
-        methods.Find(".payment-option.active .input-group-button a").Click();
+        Act(methods, () => methods.FindAll("a.title").Single(a => a.TextContent.Contains("Voucher")).Click());
+        Act(methods, () => methods.Find("input[placeholder='Voucher Code']").Change("GIFT-1001"));
+        Act(methods, () => methods.Find(".payment-option.active .input-group-button a").Click());
 
         methods.WaitForAssertion(() => Assert.EndsWith($"/payment-success?orderId={orderId}", Uri));
         Assert.True(Store.Orders[orderId].Confirmed);

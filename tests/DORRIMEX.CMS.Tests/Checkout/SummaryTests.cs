@@ -11,13 +11,12 @@ public class SummaryTests : CheckoutContext
 {
     private IRenderedComponent<Summary> Continue(IRenderedComponent<Summary> summary)
     {
-        summary.WaitForElement(".cell.large-7 a.button.success").Click();
-        if (summary.FindAll(".reveal input[type=checkbox]").Count > 0)
-        {
-            Assert.Empty(summary.FindAll(".reveal a.button"));
-            summary.Find(".reveal input[type=checkbox]").Change(true);
-            summary.Find(".reveal a.button").Click();
-        }
+        summary.WaitForElement(".cell.large-7 a.button.success");
+        Act(summary, () => summary.Find(".cell.large-7 a.button.success").Click());
+        summary.WaitForElement(".reveal input[type=checkbox]");
+        Assert.Empty(summary.FindAll(".reveal a.button"));
+        Act(summary, () => summary.Find(".reveal input[type=checkbox]").Change(true));
+        Act(summary, () => summary.Find(".reveal a.button").Click());
         return summary;
     }
 
@@ -46,7 +45,7 @@ public class SummaryTests : CheckoutContext
         toast.WaitForAssertion(() => Assert.Equal("Unfortunately it looks like your basket might have expired. Please refresh the page and try agan", toast.Find(".toast p").TextContent));
 
         Server.PostAsync("/api/Account/LogOff", System.Net.Http.Json.JsonContent.Create(new { allSessions = false })).Result.EnsureSuccessStatusCode();
-        summary.Find(".reveal a.button").Click();
+        Act(summary, () => summary.Find(".reveal a.button").Click());
         toast.WaitForAssertion(() => Assert.Equal("Unfortunately it looks like your session might have expired. Please refresh the page and try agan", toast.Find(".toast p").TextContent));
         Assert.DoesNotContain("/checkout", Uri);
     }

@@ -31,25 +31,25 @@ public abstract class DisplayVehicleContext : ProgramContext, IAsyncLifetime
     }
 
     protected static void Shows(IRenderedComponent<App> app, string text) =>
-        app.WaitForAssertion(() => Assert.Contains(text, app.Markup), TimeSpan.FromSeconds(10));
+        app.WaitForAssertion(() => Assert.Contains(text, app.Markup));
 
     /// <summary>
-    /// Clicks the first element of the selector whose text holds the given text; again on the next
-    /// render when the page was still rendering (the element's handler already replaced).
+    /// Clicks the first element of the selector whose text holds the given text, found and clicked
+    /// on the renderer (Act); again on the next render when the page does not show it yet.
     /// </summary>
     protected static void Click(IRenderedComponent<App> app, string selector, string text) =>
-        app.WaitForAssertion(() => app.FindAll(selector).First(e => e.TextContent.Contains(text)).Click(), TimeSpan.FromSeconds(10));
+        app.WaitForAssertion(() => Act(app, () => app.FindAll(selector).First(e => e.TextContent.Contains(text)).Click()));
 
-    /// <summary>Changes the value of the selector's element, again on the next render as Click does.</summary>
+    /// <summary>Changes the value of the selector's element, as Click clicks.</summary>
     protected static void Set(IRenderedComponent<App> app, string selector, string value) =>
-        app.WaitForAssertion(() => app.Find(selector).Change(value), TimeSpan.FromSeconds(10));
+        app.WaitForAssertion(() => Act(app, () => app.Find(selector).Change(value)));
 
     protected static void Submit(IRenderedComponent<App> app) =>
-        app.WaitForAssertion(() => app.Find("form").Submit(), TimeSpan.FromSeconds(10));
+        app.WaitForAssertion(() => Act(app, () => app.Find("form").Submit()));
 
     /// <summary>Selects the group in the garage's list of groups.</summary>
     protected static void ChooseGroup(IRenderedComponent<App> app, string group) =>
-        app.WaitForAssertion(() => app.FindAll(".display-package-options .option").First(o => o.TextContent.Contains(group)).QuerySelector("a.button").Click(), TimeSpan.FromSeconds(10));
+        app.WaitForAssertion(() => Act(app, () => app.FindAll(".display-package-options .option").First(o => o.TextContent.Contains(group)).QuerySelector("a.button").Click()));
 
     /// <summary>A vehicle put in the garage through the stand-in, as the vehicle form does.</summary>
     protected async Task<Guid> AddVehicle(string registration, string make, string model)

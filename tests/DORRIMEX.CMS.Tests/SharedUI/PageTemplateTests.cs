@@ -22,7 +22,7 @@ public class PageTemplateTests : ProgramContext
 
         var page = Render<_Basic_NeedsAuth>(p => p.Add(c => c.PageUrl, "/members"));
 
-        page.WaitForAssertion(() => Assert.Single(page.FindAll(signedIn ? ".news" : "#username")), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Single(page.FindAll(signedIn ? ".news" : "#username")));
         Assert.Empty(page.FindAll(signedIn ? "#username" : ".news"));
     }
 }

@@ -18,17 +18,19 @@ public class BasketTests : ShopContext
         var layout = Render<ShopLayout>(p => p.Add(l => l.Body, "<p>page</p>"));
         layout.WaitForAssertion(() => Assert.Contains("2 items", layout.Find("a.basket-text").TextContent));
 
-        layout.Find("a.basket-text").Click();
+        Act(layout, () => layout.Find("a.basket-text").Click());
         layout.WaitForAssertion(() => Assert.Contains("Reserved for", layout.Find("aside.basket-side-menu.show").TextContent));
-        layout.Find("aside .basket-item a.add").Click();
+        // Opening reloads the basket, then marks the page's body; a change made before that reload lands is drawn over by it.
+        layout.WaitForAssertion(() => Assert.Contains(JSInterop.Invocations["AddBodyClass"], i => i.Arguments[0] is true));
+        Act(layout, () => layout.Find("aside .basket-item a.add").Click());
         layout.WaitForAssertion(() => Assert.Contains("£58", layout.Find("a.basket-text").TextContent));
-        layout.FindAll("aside .basket-item a.remove")[1].Click();
+        Act(layout, () => layout.FindAll("aside .basket-item a.remove")[1].Click());
         layout.WaitForAssertion(() => Assert.Single(layout.FindAll("aside .basket-item")));
         layout.WaitForAssertion(() => Assert.Contains("2 items", layout.Find("a.basket-text").TextContent));
 
-        layout.Find("aside a.empty-basket").Click();
+        Act(layout, () => layout.Find("aside a.empty-basket").Click());
         layout.WaitForAssertion(() => Assert.Contains("Are you sure?", layout.Find(".reveal").TextContent));
-        layout.FindAll(".reveal a.button").Single(a => a.TextContent == "Remove all").Click();
+        Act(layout, () => layout.FindAll(".reveal a.button").Single(a => a.TextContent == "Remove all").Click());
         layout.WaitForAssertion(() => Assert.Contains("You haven't added anything", layout.Find("aside").TextContent));
         Assert.Equal(0, Basket().TotalItems);
     }

@@ -15,8 +15,6 @@ namespace DORRIMEX.CMS.Tests.Shop;
 /// </summary>
 public abstract class ShopContext : ProgramContext
 {
-    static ShopContext() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
-
     public static readonly Guid Adult = new("20000000-0000-0000-0000-000000000001");
     public static readonly Guid PaddockPass = new("20000000-0000-0000-0000-000000000004");
     public static readonly Guid GrandstandSeat = new("20000000-0000-0000-0000-000000000005");

@@ -7,6 +7,7 @@ using DORRIMEX.CMS.Common.Interfaces;
 using Microsoft.AspNetCore.Components.WebAssembly.Services;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
@@ -24,6 +25,9 @@ namespace DORRIMEX.CMS.Tests.Support;
 /// </summary>
 public abstract class ProgramContext : BunitContext
 {
+    // Once for every test on it: a setting in one class reached the others only after that class had started.
+    static ProgramContext() => DefaultWaitTimeout = TimeSpan.FromSeconds(30);
+
     private readonly WebApplication _server = CmsServerApp.Create([], b => b.WebHost.UseTestServer());
 
     /// <summary>The client on the stand-in, with this test's session.</summary>
@@ -56,6 +60,13 @@ public abstract class ProgramContext : BunitContext
     }
 
     protected IWebsiteService Website => Services.GetRequiredService<IWebsiteService>();
+
+    /// <summary>
+    /// Finds and acts in one go on the renderer, after what it is still doing (the rest of a load or
+    /// a handler) and before a later render can come between: the element is the one on screen and
+    /// the act's own render has been made when this returns.
+    /// </summary>
+    protected static void Act<T>(IRenderedComponent<T> c, Action action) where T : IComponent => c.InvokeAsync(action).Wait();
 
     /// <summary>Signs the session in at the stand-in, as an earlier visit would have.</summary>
     protected void SignIn(string email = "alice@example.com", string password = "Password123!") =>

@@ -24,8 +24,6 @@ namespace DORRIMEX.CMS.Tests.TrackEntry;
 /// </summary>
 public class TrackEntryTests : ProgramContext
 {
-    static TrackEntryTests() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
-
     private const string GenericOrder = "e6000000-0000-0000-0000-000000000001", SelreDorOrder = "e6000000-0000-0000-0000-000000000002";
     private const string AliceSlot = "e7000000-0000-0000-0000-000000000001", AliceSelreDorSlot = "e7000000-0000-0000-0000-000000000021";
     private readonly IRenderedComponent<_Toast> _toast;
@@ -44,9 +42,6 @@ public class TrackEntryTests : ProgramContext
     /// continue on it while this waits.
     /// </summary>
     private T Get<T>(string url) => Task.Run(() => Server.GetFromJsonAsync<T>(url)).Result;
-
-    /// <summary>Finds and acts in one go on the renderer, where late renders (a second load) can't come between.</summary>
-    private static void Act<T>(IRenderedComponent<T> c, Action action) where T : IComponent => c.InvokeAsync(action).Wait();
 
     private OrderManageDTO Order(string id) => Get<OrderManageDTO>("/api/TrackEntry/Order/" + id);
 
@@ -101,17 +96,19 @@ public class TrackEntryTests : ProgramContext
     {
         LoadPage("/track-entry/navarra-test-day");
         var page = Render<_EventInfo>(p => p.Add(c => c.PageUrl, "/track-entry/navarra-test-day"));
-        page.WaitForElement(".button-container a.button:not(.disabled)").Click();
+        page.WaitForElement(".button-container a.button:not(.disabled)");
+        Act(page, () => page.Find(".button-container a.button:not(.disabled)").Click());
 
-        page.WaitForElement("form a.button").Click();
+        page.WaitForElement("form a.button");
+        Act(page, () => page.Find("form a.button").Click());
         Assert.Equal(["You must enter the Driver firstname", "You must enter the Driver surname", "You must enter the Car model"],
             page.FindAll(".validation-message").Select(m => m.TextContent));
 
-        page.Find("#txtName").Change("Lewis");
-        page.Find("#txtSurname").Change("Hill");
-        page.Find("#txtMake").Change("Porsche");
-        page.Find("#txtModel").Change("Cayman");
-        page.Find("form a.button").Click();
+        Act(page, () => page.Find("#txtName").Change("Lewis"));
+        Act(page, () => page.Find("#txtSurname").Change("Hill"));
+        Act(page, () => page.Find("#txtMake").Change("Porsche"));
+        Act(page, () => page.Find("#txtModel").Change("Cayman"));
+        Act(page, () => page.Find("form a.button").Click());
         page.WaitForAssertion(() => Assert.Empty(page.FindAll("form")));
         Assert.Equal(["Additional driver", "Live timing"], page.FindAll(".track-entry-optional-extras .name").Select(n => n.TextContent));
 
@@ -199,15 +196,16 @@ public class TrackEntryTests : ProgramContext
         SignIn();
         Open("/track-entry/order?id=" + GenericOrder);
         var manage = Render<DORRIMEX.CMS.Module.TrackEntry.Widgets._OrderManage>(p => p.Add(c => c.Widget, new PageWidget()));
-        IElement Tom() => manage.WaitForElements(".slot")[1];
+        IElement Tom() => manage.FindAll(".slot")[1];
 
-        Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Invite someone else")).Click();
-        Tom().QuerySelector("input[type=email]").Change("carol@example.com");
-        Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Send Check-in Email")).Click();
+        manage.WaitForElements(".slot");
+        Act(manage, () => Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Invite someone else")).Click());
+        Act(manage, () => Tom().QuerySelector("input[type=email]").Change("carol@example.com"));
+        Act(manage, () => Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Send Check-in Email")).Click());
         SeesToast("This email address has already been invited on a different booking for this event, one person can only be assigned to one activity.");
 
-        Tom().QuerySelector("input[type=email]").Change("tom@example.com");
-        Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Send Check-in Email")).Click();
+        Act(manage, () => Tom().QuerySelector("input[type=email]").Change("tom@example.com"));
+        Act(manage, () => Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Send Check-in Email")).Click());
         manage.WaitForAssertion(() => Assert.Contains("Invited On:", Tom().TextContent));
         var invited = Order(GenericOrder).Events.Single().Groups[0].Slots[1].MainParticipant;
         Assert.Equal("tom@example.com", invited.Email);
@@ -224,18 +222,15 @@ public class TrackEntryTests : ProgramContext
         var checkIn = Render<DORRIMEX.CMS.Module.TrackEntry.Widgets._CheckIn>(p => p.Add(c => c.Widget, new PageWidget()));
         // Both address lookups have taken the visitor's country (and handed their address to the form).
         checkIn.WaitForAssertion(() => Assert.Equal(2, checkIn.FindAll(".country-select").Count(c => c.TextContent.Contains("United Kingdom"))));
-        checkIn.Find("#txtPhone").Change("07700 900123");
-        checkIn.Find("#txtDob").Change("1988-03-04");
-        checkIn.Find("#txtNOKName").Change("Peter");
-        checkIn.Find("#txtNOKLastName").Change("Walker");
-        checkIn.Find("#txtNOKPhone").Change("07700 900456");
-        checkIn.Find("#txtNOKRel").Change("Father");
+        // The lookups render again on their own (a search timer), so each field is found and changed on the renderer.
+        foreach (var (id, value) in new[] { ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
+            Act(checkIn, () => checkIn.Find(id).Change(value));
         for (var n = 0; n < 2; n++)
         {
-            checkIn.FindAll("a").First(a => a.TextContent == "Click here").Click();
+            Act(checkIn, () => checkIn.FindAll("a").First(a => a.TextContent == "Click here").Click());
             checkIn.WaitForAssertion(() => Assert.Equal(n + 1, checkIn.FindAll("#AddressLine1").Count));
-            checkIn.FindAll("#AddressLine1")[n].Change("1 Meadow Lane");
-            checkIn.FindAll("#AddressPostcode")[n].Change("NS1 4AB");
+            Act(checkIn, () => checkIn.FindAll("#AddressLine1")[n].Change("1 Meadow Lane"));
+            Act(checkIn, () => checkIn.FindAll("#AddressPostcode")[n].Change("NS1 4AB"));
         }
         // The lookups hand their address to the form once their country is set, which may come late.
         checkIn.WaitForAssertion(() =>
@@ -244,8 +239,8 @@ public class TrackEntryTests : ProgramContext
             Assert.Equal(["You must agree to the participant declartion"], checkIn.FindAll(".validation-errors .validation-message").Select(m => m.TextContent));
         });
 
-        checkIn.Find("#chkAgree").Change(true);
-        checkIn.Find("a.button.large").Click();
+        Act(checkIn, () => checkIn.Find("#chkAgree").Change(true));
+        Act(checkIn, () => checkIn.Find("a.button.large").Click());
 
         checkIn.WaitForAssertion(() => Assert.NotNull(Order(GenericOrder).Events.Single().Groups[0].Slots[0].MainParticipant.CheckedIn));
     }
@@ -257,14 +252,14 @@ public class TrackEntryTests : ProgramContext
         Button(login, "Enter").Click();
         SeesToast("Please enter your email address");
 
-        login.Find("#email").Change("new.driver@example.com");
-        Button(login, "Enter").Click();
+        Act(login, () => login.Find("#email").Change("new.driver@example.com"));
+        Act(login, () => Button(login, "Enter").Click());
         login.WaitForAssertion(() => Assert.Contains("You dont have an account with us", login.Markup));
-        Button(login, "Register").Click();
+        Act(login, () => Button(login, "Register").Click());
         SeesToast("Please enter your password");
 
-        login.Find("input[type=password]").Input("Password123!");
-        Button(login, "Register").Click();
+        Act(login, () => login.Find("input[type=password]").Input("Password123!"));
+        Act(login, () => Button(login, "Register").Click());
 
         login.WaitForAssertion(() => Assert.Equal(eLoginStatus.Active,
             Get<DORRIMEX.CMS.Common.DTOs.Account.LoginResponseDTO>("/api/Account/GetSession").LoginStatus));
@@ -311,19 +306,18 @@ public class TrackEntryTests : ProgramContext
         SignIn();
         Open("/selredor/check-in?id=" + AliceSelreDorSlot);
         var checkIn = Render<SelreDor._CheckIn>();
-        checkIn.WaitForElement("#txtPhone").Change("07700 900123");
-        checkIn.Find("#txtDob").Change("1988-03-04");
-        foreach (var (id, value) in new[] { ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
-            checkIn.Find(id).Change(value);
-        checkIn.Find("a.button.large").Click();
+        checkIn.WaitForElement("#txtPhone");
+        foreach (var (id, value) in new[] { ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
+            Act(checkIn, () => checkIn.Find(id).Change(value));
+        Act(checkIn, () => checkIn.Find("a.button.large").Click());
         checkIn.WaitForAssertion(() => Assert.Contains("Please indicate whether you have a race licence or not",
             checkIn.FindAll(".validation-errors li").Select(m => m.TextContent)));
 
         for (var n = 0; n < 4; n++)
-            checkIn.FindAll(".switch-nullable")[n].QuerySelectorAll("a")[n == 3 ? 1 : 0].Click();
-        checkIn.Find("#raceLiceneInfo").Change("National B");
-        checkIn.Find("#chkAgree").Change(true);
-        checkIn.Find("a.button.large").Click();
+            Act(checkIn, () => checkIn.FindAll(".switch-nullable")[n].QuerySelectorAll("a")[n == 3 ? 1 : 0].Click());
+        Act(checkIn, () => checkIn.Find("#raceLiceneInfo").Change("National B"));
+        Act(checkIn, () => checkIn.Find("#chkAgree").Change(true));
+        Act(checkIn, () => checkIn.Find("a.button.large").Click());
 
         SeesToast("Checked in successfully");
         Assert.NotNull(Order(SelreDorOrder).Events.Single().Groups[0].Slots[0].MainParticipant.CheckedIn);
