@@ -90,7 +90,6 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components
         private void BuildForm(RenderTreeBuilder builder)
         {
             builder.OpenComponent<FluentValidationValidator>(0);
-            builder.AddAttribute(56, "Validator", (FluentValidation.IValidator)new DORRIMEX.CMS.Shared.UI.Validators.CheckInParticipantValidator());
             // Captures the validator instance so code holding the component can trigger
             // FluentValidation on demand.
             builder.AddComponentReferenceCapture(1, value => _fluentValidationValidator = (FluentValidationValidator)value);
