@@ -31,8 +31,7 @@ public class MyAccountTests : ProgramContext
         return page;
     }
 
-    private void SeesToast(string text) =>
-        _toast.WaitForAssertion(() => Assert.Equal(text, _toast.Find(".toast p").TextContent));
+    private void SeesToast(string text) => SeesToast(_toast, text);
 
     [Fact]
     public void Details_saved_are_shown_again()

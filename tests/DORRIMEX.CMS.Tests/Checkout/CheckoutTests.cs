@@ -24,7 +24,7 @@ public class CheckoutTests : CheckoutContext
 
         Act(step, () => step.Find("input").Change("SUMMER10"));
         Act(step, () => step.Find("a.button").Click());
-        toast.WaitForAssertion(() => Assert.Equal("Promotion code SUMMER10 applied", toast.Find(".toast p").TextContent));
+        SeesToast(toast, "Promotion code SUMMER10 applied");
         step.WaitForAssertion(() => Assert.True(applied));
         Assert.Equal(45m, Load(orderId).AmountOutstanding);
     }
@@ -43,7 +43,7 @@ public class CheckoutTests : CheckoutContext
         step.Find("input[placeholder=Firstname]").Change("Carol");
         step.Find("input[placeholder=Surname]").Change("Jones");
         step.Find("form").Submit();
-        toast.WaitForAssertion(() => Assert.Equal("Recipient details saved", toast.Find(".toast p").TextContent));
+        SeesToast(toast, "Recipient details saved");
         var recipient = Load(orderId).GiftRecipients.Single();
         Assert.Equal(("Carol", "Jones"), (recipient.Firstname, recipient.Lastname));
     }

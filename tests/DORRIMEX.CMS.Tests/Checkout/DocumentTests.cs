@@ -43,7 +43,7 @@ public class DocumentTests : CheckoutContext
 
         page.WaitForAssertion(() => Assert.Equal("Signature Required", page.Find(".info-message").TextContent));
         page.Find("a.button.large").Click();
-        toast.WaitForAssertion(() => Assert.Equal("Please sign in the box provided.", toast.Find(".toast p").TextContent));
+        SeesToast(toast, "Please sign in the box provided.");
 
         signature.SetResult("data:image/png;base64,iVBORw0KGgo=");
         page.Find("a.button.large").Click();

@@ -42,11 +42,11 @@ public class SummaryTests : CheckoutContext
         Server.DeleteAsync("/api/Basket").Result.EnsureSuccessStatusCode();
         var (toast, _) = LayoutHosts();
         var summary = Continue(Render<Summary>(p => p.Add(c => c.Basket, basket)));
-        toast.WaitForAssertion(() => Assert.Equal("Unfortunately it looks like your basket might have expired. Please refresh the page and try agan", toast.Find(".toast p").TextContent));
+        SeesToast(toast, "Unfortunately it looks like your basket might have expired. Please refresh the page and try agan");
 
         Server.PostAsync("/api/Account/LogOff", System.Net.Http.Json.JsonContent.Create(new { allSessions = false })).Result.EnsureSuccessStatusCode();
         Act(summary, () => summary.Find(".reveal a.button").Click());
-        toast.WaitForAssertion(() => Assert.Equal("Unfortunately it looks like your session might have expired. Please refresh the page and try agan", toast.Find(".toast p").TextContent));
+        SeesToast(toast, "Unfortunately it looks like your session might have expired. Please refresh the page and try agan");
         Assert.DoesNotContain("/checkout", Uri);
     }
 }

@@ -68,6 +68,10 @@ public abstract class ProgramContext : BunitContext
     /// </summary>
     protected static void Act<T>(IRenderedComponent<T> c, Action action) where T : IComponent => c.InvokeAsync(action).Wait();
 
+    /// <summary>Waits until the toast shows the text.</summary>
+    protected static void SeesToast(IRenderedComponent<DORRIMEX.Blazor.Shared.UI.Components._Toast> toast, string text) =>
+        toast.WaitForAssertion(() => Assert.Equal(text, toast.Find(".toast p").TextContent));
+
     /// <summary>Signs the session in at the stand-in, as an earlier visit would have.</summary>
     protected void SignIn(string email = "alice@example.com", string password = "Password123!") =>
         Server.PostAsJsonAsync("/api/Account/LogIn", new { email, password, keepLoggedIn = false }).Result.EnsureSuccessStatusCode();

@@ -30,7 +30,7 @@ public class TrackEntryTests : ProgramContext
 
     public TrackEntryTests() => _toast = Render<_Toast>();
 
-    private void SeesToast(string text) => _toast.WaitForAssertion(() => Assert.Equal(text, _toast.Find(".toast p").TextContent));
+    private void SeesToast(string text) => SeesToast(_toast, text);
 
     private void Open(string url) => Services.GetRequiredService<NavigationManager>().NavigateTo(url);
 
