@@ -34,6 +34,24 @@ public class ApplyTests : DisplayVehicleContext
     }
 
     [Fact]
+    public async Task A_group_that_needs_approval_takes_the_application_as_submitted_and_not_approved()
+    {
+        await AddVehicle("MGB 72", "MG", "MGB");
+        var app = Open(ApplyPage, "Concours d'Elegance");
+
+        ChooseGroup(app, "Concours d'Elegance");
+        Click(app, ".package-selections a.button", "Saturday Display");
+        Click(app, ".switch-nullable a", "Yes");
+        Set(app, ".display-car-questions input", "Concours winner 2019");
+        Click(app, "a.button", "Save Answers");
+        Click(app, "a.button", "Submit for Approval");
+
+        Shows(app, "Your application has been submitted for Classic Car Weekend.");
+        var entry = (await Server.GetFromJsonAsync<List<DisplayVehicleDTO>>("/api/DisplayCar/GetVehicles/" + EventId)).Single().AssignedEventProducts.Single();
+        Assert.Equal(eEntryStatus.AwaitingApproval, entry.Status);
+    }
+
+    [Fact]
     public void An_unknown_club_code_is_reported_and_the_clubs_code_opens_its_group()
     {
         var app = Open(ApplyPage + "?group=1", "Please enter your Club");

@@ -34,7 +34,6 @@ public class ValidatorTests : BunitContext
         Services.AddScoped<IWebsiteService>(_ => new ClientWebsiteService { CurrentIsoLanguage = "en" });
         Services.AddScoped<IStringLocalizerFactory, JsonStringLocalizerFactory>();
         Services.AddScoped(_ => DispatchProxy.Create<IAccountService, AccountServiceFake>());
-        Services.AddTransient<IValidator<AddressDTO>, AddressValidator>();
         Services.AddTransient<IValidator<CheckInParticipantDTO>, CheckInParticipantValidator>();
         Services.AddTransient<IValidator<ClubDTO>, ClubRegisterValidator>();
         Services.AddTransient<IValidator<LoginRequestDTO>, LoginRequestDTOValidator>();
@@ -72,10 +71,6 @@ public class ValidatorTests : BunitContext
     /// <summary>Case name, model, the validator the form passes (null: the registered one), messages shown.</summary>
     public static TheoryData<string, object, IValidator, string[]> Cases => new()
     {
-        { "address empty", new AddressDTO(), null, ["You must enter the line 1 of your address", "You must enter the postcode of your address"] },
-        { "address line 1 too long", new AddressDTO { Line1 = Long101, Postcode = "AB1 2CD" }, null, ["Line 1 cannot be longer than 100 characters"] },
-        { "address good", new AddressDTO { Line1 = "1 High Street", Postcode = "AB1 2CD" }, null, [] },
-
         { "check-in empty", new CheckInParticipantDTO(), null, ["You must enter the your firstname", "You must enter the your surname",
             "You must your date of birth", "You must enter your contact number", "You must enter your email address",
             "You must enter your address", "You must agree to the participant declartion"] },

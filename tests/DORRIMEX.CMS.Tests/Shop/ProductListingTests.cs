@@ -49,4 +49,16 @@ public class ProductListingTests : ShopContext
         Assert.False(low.Adding);
         Assert.Empty(Basket().ItemGroups);
     }
+
+    [Fact]
+    public void An_add_the_stand_in_refuses_shows_its_error_and_leaves_the_basket_empty()
+    {
+        var (toast, _) = LayoutHosts();
+        var page = Render<_ProductListing>(p => p.Add(c => c.Widget, Listing("Shop._ProductListing", Product("Paddock Pass", Variant(PaddockPass, "Paddock pass", 15)))));
+
+        page.Find(".button-container a").Click();
+
+        SeesToast(toast, "Error adding to basket NoStock");
+        Assert.Empty(Basket().ItemGroups);
+    }
 }

@@ -1,4 +1,3 @@
-using System.Net.Http.Json;
 using CmsServer;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
@@ -18,14 +17,6 @@ public static class CmsServerHost
         app.Start();
         var client = app.GetTestClient();
         client.DefaultRequestHeaders.Add("Session-Id", Guid.NewGuid().ToString());
-        return client;
-    }
-
-    /// <summary>A fresh server with the session logged in as a seed customer.</summary>
-    public static async Task<HttpClient> LoggedIn(string email = "alice@example.com", string password = "Password123!")
-    {
-        var client = Start();
-        (await client.PostAsJsonAsync("/api/Account/LogIn", new { email, password, keepLoggedIn = false })).EnsureSuccessStatusCode();
         return client;
     }
 }

@@ -246,6 +246,17 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
+    public void Check_in_link_opened_by_another_customer_says_whom_it_is_for()
+    {
+        SignIn("bob@example.com");
+        Open("/check-in?id=" + AliceSlot);
+        var checkIn = Render<DORRIMEX.CMS.Module.TrackEntry.Widgets._CheckIn>(p => p.Add(c => c.Widget, new PageWidget()));
+
+        checkIn.WaitForAssertion(() => Assert.Equal("This invite link is for alice@example.com. You are currently logged in with bob@example.com", checkIn.Find("p.error").TextContent));
+        Assert.Empty(checkIn.FindAll("form"));
+    }
+
+    [Fact]
     public void SelreDor_sign_in_asks_the_email_first_and_registers_a_new_one()
     {
         var login = Render<SelreDor._Login>();

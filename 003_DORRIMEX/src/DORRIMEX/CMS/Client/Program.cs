@@ -5,7 +5,6 @@ using DORRIMEX.CMS.Client.Services;
 using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.Helpers;
 using DORRIMEX.CMS.Common.DTOs.Account;
-using DORRIMEX.CMS.Common.DTOs.Consumer;
 using DORRIMEX.CMS.Common.DTOs.DisplayCar;
 using DORRIMEX.CMS.Common.DTOs.TrackEntry;
 using DORRIMEX.CMS.Common.Interfaces;
@@ -82,7 +81,6 @@ namespace DORRIMEX.CMS.Client
             services.AddScoped<TopBarIconService>();
 
             // The validators FluentValidationValidator finds by the edited model's type.
-            services.AddScoped<IValidator<AddressDTO>, AddressValidator>();
             services.AddScoped<IValidator<DORRIMEX.CMS.Common.DTOs.Checkout.CheckoutDTO>, CheckoutDTOValidator>();
             services.AddScoped<IValidator<CheckInParticipantDTO>, CheckInParticipantValidator>();
             services.AddScoped<IValidator<ClubDTO>, ClubRegisterValidator>();
