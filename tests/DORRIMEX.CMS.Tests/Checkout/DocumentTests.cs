@@ -8,7 +8,7 @@ namespace DORRIMEX.CMS.Tests.Checkout;
 
 /// <summary>
 /// After the order: the payment success page, and signing a sales agreement (Shop.SAF._ESign).
-/// The receipt and e-documents widgets render only in WebAssembly; they are seen in the browser.
+/// The receipt and e-documents widgets render only in WebAssembly: Account/OrderDocumentsTests.
 /// </summary>
 public class DocumentTests : CheckoutContext
 {
