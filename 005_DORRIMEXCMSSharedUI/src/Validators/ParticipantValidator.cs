@@ -18,9 +18,9 @@ public class ParticipantValidator : AbstractValidator<ParticipantDTO>
             .NotEmpty().WithMessage(r => $"You must enter the {r.ParticipantTitle} surname")
             .MaximumLength(100).WithMessage(r => $"Your {r.ParticipantTitle} surname cannot be longer than 100 characters in length");
 
-        // MakeId is checked only for null, so any selected value, including zero, passes.
+        // NotEmpty on the int refuses 0, the MakeId of a form with no make chosen.
         RuleFor(r => r.MakeId)
-            .NotNull().WithMessage(r => $"You must select the {r.VehicleTitle} make");
+            .NotEmpty().WithMessage(r => $"You must select the {r.VehicleTitle} make");
 
         RuleFor(r => r.Model)
             .NotEmpty().WithMessage(r => $"You must enter the {r.VehicleTitle} model")

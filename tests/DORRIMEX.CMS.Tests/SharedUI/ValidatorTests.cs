@@ -107,10 +107,10 @@ public class ValidatorTests : BunitContext
         { "optional question unanswered", Questions(null, mandatory: false), null, [] },
 
         { "participant empty", new ParticipantDTO { ParticipantTitle = "driver's", VehicleTitle = "car" }, null,
-            ["You must enter the driver's firstname", "You must enter the driver's surname", "You must enter the car model"] },
-        { "participant firstname too long", new ParticipantDTO { Firstname = Long101, Surname = "Lee", Model = "Mini", ParticipantTitle = "driver's" }, null,
+            ["You must enter the driver's firstname", "You must enter the driver's surname", "You must select the car make", "You must enter the car model"] },
+        { "participant firstname too long", new ParticipantDTO { Firstname = Long101, Surname = "Lee", MakeId = 1, Model = "Mini", ParticipantTitle = "driver's" }, null,
             ["Your driver's firstname cannot be longer than 100 characters in length"] },
-        { "participant good", new ParticipantDTO { Firstname = "Ann", Surname = "Lee", Model = "Mini" }, null, [] },
+        { "participant good", new ParticipantDTO { Firstname = "Ann", Surname = "Lee", MakeId = 1, Model = "Mini" }, null, [] },
 
         { "register empty", new RegisterRequestDTO(), null, ["Please enter your first name", "Please enter your last name",
             "Please enter your email address", "Please enter a password", "Please enter your contact number"] },

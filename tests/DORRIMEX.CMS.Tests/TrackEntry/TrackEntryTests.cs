@@ -101,7 +101,7 @@ public class TrackEntryTests : ProgramContext
 
         page.WaitForElement("form a.button");
         Act(page, () => page.Find("form a.button").Click());
-        Assert.Equal(["You must enter the Driver firstname", "You must enter the Driver surname", "You must enter the Car model"],
+        Assert.Equal(["You must enter the Driver firstname", "You must enter the Driver surname", "You must select the Car make", "You must enter the Car model"],
             page.FindAll(".validation-message").Select(m => m.TextContent));
 
         Act(page, () => page.Find("#txtName").Change("Lewis"));

@@ -14,7 +14,7 @@ public class ParticipantDTO
     public string? Surname { get; set; } = null;
 
     /// <summary>
-    /// Required has no effect on a non-nullable int, so a MakeId of 0 still passes validation.
+    /// Required has no effect on a non-nullable int; ParticipantValidator refuses a MakeId of 0.
     /// </summary>
     [Required]
     public int MakeId { get; set; }
