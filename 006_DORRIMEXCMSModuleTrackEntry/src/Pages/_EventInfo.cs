@@ -593,6 +593,8 @@ public class _EventInfo : ComponentBase, IDisposable
                                 // variant.
                                 item.QuantityRequired = 1;
                                 item.RemainingStock = priceCheck.StockRemaining;
+                                item.SkuName = priceCheck.SkuName;
+                                item.SkuShowBreakpoint = priceCheck.SkuShowBreakpoint;
                                 // Only variants found in the response leave the loading state.
                                 item.PriceLoading = false;
                                 item.MaxReservations = priceCheck.MaxReservations;

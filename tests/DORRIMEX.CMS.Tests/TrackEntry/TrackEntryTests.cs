@@ -73,6 +73,7 @@ public class TrackEntryTests : ProgramContext
 
         app.WaitForAssertion(() => Assert.Contains("Summer Track Day", app.Find("main#main.track-entry h1").TextContent));
         Assert.Equal(["Novice", "Experienced"], app.FindAll(".group-view h2").Select(h => h.TextContent));
+        app.WaitForAssertion(() => Assert.Equal(["Only 4 place(s) left"], app.FindAll(".group-view p.sold-out").Select(p => p.TextContent)));
         Assert.Single(app.FindAll("header#header"));
     }
 
