@@ -192,7 +192,7 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
-    public void Order_manage_invites_a_participant_and_refuses_an_email_already_invited()
+    public void Order_manage_invites_a_participant_refuses_an_email_already_invited_and_removes_a_participant()
     {
         SignIn();
         Open("/track-entry/order?id=" + GenericOrder);
@@ -211,6 +211,10 @@ public class TrackEntryTests : ProgramContext
         var invited = Order(GenericOrder).Events.Single().Groups[0].Slots[1].MainParticipant;
         Assert.Equal("tom@example.com", invited.Email);
         Assert.NotNull(invited.Invited);
+
+        Act(manage, () => Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Remove this participants details")).Click());
+        Act(manage, () => Button(manage, "Remove Participant").Click());
+        manage.WaitForAssertion(() => Assert.Null(Order(GenericOrder).Events.Single().Groups[0].Slots[1].MainParticipant.Id));
     }
 
     [Fact]
