@@ -48,14 +48,15 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components
         }
         /// <summary>
         /// Requires an email. An existing Id is kept so re-inviting updates the same participant; a
-        /// new Id is made only when none is set.
+        /// new Id is made only when none is set, and dropped again when the invite is not accepted.
         /// </summary>
         protected async Task OnClickInvite()
         {
             if (string.IsNullOrEmpty(Participant.Email)) return;
             if (Participant.Saving) return;
 
-            if (!Participant.Id.HasValue)
+            var newId = !Participant.Id.HasValue;
+            if (newId)
             {
                 Participant.Id = Guid.NewGuid();
             }
@@ -70,6 +71,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components
             if (Participant.Lastname == null) Participant.Lastname = "";
 
             await OnInviteParticipant.InvokeAsync(Participant);
+            if (newId && !Participant.Invited.HasValue) Participant.Id = null;
 
             Participant.Saving = false;
         }

@@ -271,7 +271,7 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
-    public void SelreDor_order_asks_the_mandatory_answers_and_moves_dragged_participants_and_spectators()
+    public void SelreDor_order_asks_the_mandatory_answers_refuses_a_duplicate_invite_and_moves_dragged_participants_and_spectators()
     {
         SignIn();
         var manage = Render<SelreDor._OrderManage>(p => p.Add(c => c.OrderGroupId, Guid.Parse(SelreDorOrder)));
@@ -287,6 +287,13 @@ public class TrackEntryTests : ProgramContext
         Act(manage, () => Button(manage, "Save").Click());
         SeesToast("Saved successfully");
         Assert.Equal(["Acme", "No", "Fish", null, null], Store.OrderGroupAnswers[Guid.Parse(SelreDorOrder)].Select(q => q.Answer));
+
+        // A refused invite leaves Mark's row open for another email.
+        IElement Mark() => manage.FindAll(".participant-info")[1];
+        Act(manage, () => Mark().QuerySelector("input[type=email]").Change("dave@example.com"));
+        Act(manage, () => Mark().QuerySelectorAll("a.button").First(a => a.TextContent == "Invite Participant").Click());
+        SeesToast("This email address has already been invited on a different booking for this event, one person can only be assigned to one activity.");
+        manage.WaitForAssertion(() => Assert.Contains("Invite Participant", Mark().TextContent));
 
         Act(manage, () => Button(manage, "Move Participants between groups").Click());
         IElement Draggable(string name) => manage.FindAll(".participant-info[draggable=true]").First(d => d.QuerySelector("input").GetAttribute("value").StartsWith(name));
