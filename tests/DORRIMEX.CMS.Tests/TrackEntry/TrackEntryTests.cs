@@ -310,6 +310,13 @@ public class TrackEntryTests : ProgramContext
         Act(manage, () => manage.FindAll(".drop-area")[1].Drop());
         manage.WaitForAssertion(() => Assert.Equal("Mark", Order(SelreDorOrder).Events.Single().Groups[1].Slots
             .Single(s => s.AdditionalParticipants.Any(p => p.Firstname == "Jane")).MainParticipant.Firstname));
+
+        // Moved on screen, Jane can be moved back.
+        manage.WaitForAssertion(() => Assert.Contains("Jane", manage.FindAll(".group")[1].InnerHtml));
+        Act(manage, () => Draggable("Jane").DragStart());
+        Act(manage, () => manage.FindAll(".drop-area")[0].Drop());
+        manage.WaitForAssertion(() => Assert.Equal("Alice", Order(SelreDorOrder).Events.Single().Groups[0].Slots
+            .Single(s => s.AdditionalParticipants.Any(p => p.Firstname == "Jane")).MainParticipant.Firstname));
     }
 
     [Fact]

@@ -22,7 +22,12 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                 return;
             }
 
-            await TrackEntryService.MoveOptionalExtraToSlot(_spectatorBeingDragged.OrderItemId.Value, newParentSlot.Id);
+            if (!await TrackEntryService.MoveOptionalExtraToSlot(_spectatorBeingDragged.OrderItemId.Value, newParentSlot.Id))
+            {
+                ToastService.ShowToast("Error moving spectator to this group. Please contact us for support", Common.Enumerations.ToastLevel.Error);
+                return;
+            }
+            _spectatorBeingDragged.GroupId = group.Id;
 
             bool found = false;
             foreach (var g in EventInfo.Groups)
