@@ -56,8 +56,8 @@ public class _ClubGroupAdmin : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        // Built on every render from the current page address, as it stands.
-        string registrationUrl = "/club-registration?event=" + NavManager.Uri;
+        // Built on every render from the current page address, escaped so its own query comes back.
+        string registrationUrl = "/club-registration?event=" + Uri.EscapeDataString(NavManager.Uri);
 
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "grid-container");

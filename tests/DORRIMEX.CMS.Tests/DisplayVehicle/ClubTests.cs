@@ -1,7 +1,10 @@
 using System.Net.Http.Json;
+using System.Web;
 using Bunit;
 using DORRIMEX.CMS.Common.DTOs.DisplayCar;
 using DORRIMEX.CMS.Common.Enumerations;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace DORRIMEX.CMS.Tests.DisplayVehicle;
 
@@ -15,10 +18,11 @@ public class ClubTests : DisplayVehicleContext
     {
         (await Server.PostAsJsonAsync("/api/DisplayCar/Club", new { name = "Roadster Register", description = "Open-top cars" })).EnsureSuccessStatusCode();
         var copy = JSInterop.Setup<string>("clipboardCopy.copyText", _ => true).SetResult("Copied to clipboard");
-        var app = Open(ApplyPage + "?tab=clubadmin", "Please select the club");
+        var app = Open(ApplyPage + "?tab=clubadmin&clubid=d5000000-0000-0000-0000-000000000001", "Bob Stone");
 
-        Click(app, "a", "Classic Owners Club");
-        Shows(app, "Bob Stone");
+        // Adding a club comes back to this address, its query and all.
+        var registration = app.FindAll("a").First(a => a.TextContent == "Add new Club").GetAttribute("href");
+        Assert.Equal(Services.GetRequiredService<NavigationManager>().Uri, HttpUtility.ParseQueryString(registration.Split('?', 2)[1]).Get("event"));
         Assert.Contains(app.FindAll(".application .v-align-text"), e => e.TextContent.Trim() == "1234");
         Click(app, "input[value=Copy]", "");
         Shows(app, "Copied to clipboard");
