@@ -73,6 +73,7 @@ public class TrackEntryTests : ProgramContext
 
         app.WaitForAssertion(() => Assert.Contains("Summer Track Day", app.Find("main#main.track-entry h1").TextContent));
         Assert.Equal(["Novice", "Experienced"], app.FindAll(".group-view h2").Select(h => h.TextContent));
+        app.WaitForAssertion(() => Assert.Equal(["Only 4 place(s) left"], app.FindAll(".group-view p.sold-out").Select(p => p.TextContent)));
         Assert.Single(app.FindAll("header#header"));
     }
 
@@ -101,7 +102,7 @@ public class TrackEntryTests : ProgramContext
 
         page.WaitForElement("form a.button");
         Act(page, () => page.Find("form a.button").Click());
-        Assert.Equal(["You must enter the Driver firstname", "You must enter the Driver surname", "You must enter the Car model"],
+        Assert.Equal(["You must enter the Driver firstname", "You must enter the Driver surname", "You must select the Car make", "You must enter the Car model"],
             page.FindAll(".validation-message").Select(m => m.TextContent));
 
         Act(page, () => page.Find("#txtName").Change("Lewis"));
@@ -191,7 +192,7 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
-    public void Order_manage_invites_a_participant_and_refuses_an_email_already_invited()
+    public void Order_manage_invites_a_participant_refuses_an_email_already_invited_and_removes_a_participant()
     {
         SignIn();
         Open("/track-entry/order?id=" + GenericOrder);
@@ -210,6 +211,10 @@ public class TrackEntryTests : ProgramContext
         var invited = Order(GenericOrder).Events.Single().Groups[0].Slots[1].MainParticipant;
         Assert.Equal("tom@example.com", invited.Email);
         Assert.NotNull(invited.Invited);
+
+        Act(manage, () => Tom().QuerySelectorAll("a.button").First(a => a.TextContent.Contains("Remove this participants details")).Click());
+        Act(manage, () => Button(manage, "Remove Participant").Click());
+        manage.WaitForAssertion(() => Assert.Null(Order(GenericOrder).Events.Single().Groups[0].Slots[1].MainParticipant.Id));
     }
 
     [Fact]
@@ -277,7 +282,7 @@ public class TrackEntryTests : ProgramContext
     }
 
     [Fact]
-    public void SelreDor_order_asks_the_mandatory_answers_and_moves_dragged_participants_and_spectators()
+    public void SelreDor_order_asks_the_mandatory_answers_refuses_a_duplicate_invite_and_moves_dragged_participants_and_spectators()
     {
         SignIn();
         var manage = Render<SelreDor._OrderManage>(p => p.Add(c => c.OrderGroupId, Guid.Parse(SelreDorOrder)));
@@ -294,6 +299,13 @@ public class TrackEntryTests : ProgramContext
         SeesToast("Saved successfully");
         Assert.Equal(["Acme", "No", "Fish", null, null], Store.OrderGroupAnswers[Guid.Parse(SelreDorOrder)].Select(q => q.Answer));
 
+        // A refused invite leaves Mark's row open for another email.
+        IElement Mark() => manage.FindAll(".participant-info")[1];
+        Act(manage, () => Mark().QuerySelector("input[type=email]").Change("dave@example.com"));
+        Act(manage, () => Mark().QuerySelectorAll("a.button").First(a => a.TextContent == "Invite Participant").Click());
+        SeesToast("This email address has already been invited on a different booking for this event, one person can only be assigned to one activity.");
+        manage.WaitForAssertion(() => Assert.Contains("Invite Participant", Mark().TextContent));
+
         Act(manage, () => Button(manage, "Move Participants between groups").Click());
         IElement Draggable(string name) => manage.FindAll(".participant-info[draggable=true]").First(d => d.QuerySelector("input").GetAttribute("value").StartsWith(name));
         Act(manage, () => Draggable("Mark").DragStart());
@@ -308,6 +320,13 @@ public class TrackEntryTests : ProgramContext
         Act(manage, () => Draggable("Jane").DragStart());
         Act(manage, () => manage.FindAll(".drop-area")[1].Drop());
         manage.WaitForAssertion(() => Assert.Equal("Mark", Order(SelreDorOrder).Events.Single().Groups[1].Slots
+            .Single(s => s.AdditionalParticipants.Any(p => p.Firstname == "Jane")).MainParticipant.Firstname));
+
+        // Moved on screen, Jane can be moved back.
+        manage.WaitForAssertion(() => Assert.Contains("Jane", manage.FindAll(".group")[1].InnerHtml));
+        Act(manage, () => Draggable("Jane").DragStart());
+        Act(manage, () => manage.FindAll(".drop-area")[0].Drop());
+        manage.WaitForAssertion(() => Assert.Equal("Alice", Order(SelreDorOrder).Events.Single().Groups[0].Slots
             .Single(s => s.AdditionalParticipants.Any(p => p.Firstname == "Jane")).MainParticipant.Firstname));
     }
 
