@@ -36,6 +36,13 @@ public class AppTests : BunitContext
         app.WaitForAssertion(() => Assert.Contains("open the menu to find your way around", app.Find("main#main").TextContent), TimeSpan.FromSeconds(10));
         Assert.Single(app.FindAll("header#header"));
         Assert.Contains("Northfield Racing", app.Find(".copyright-logo").TextContent);
+
+        // A page without a layout of its own, after one in the blank layout, is back in the catalog's.
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        app.InvokeAsync(() => navigation.NavigateTo("/blank-layout")).Wait();
+        app.WaitForAssertion(() => Assert.Contains("A page in the blank layout", app.Markup), TimeSpan.FromSeconds(10));
+        app.InvokeAsync(() => navigation.NavigateTo("/basic-page")).Wait();
+        app.WaitForAssertion(() => Assert.Single(app.FindAll("header#header")), TimeSpan.FromSeconds(10));
     }
 
     [Fact]

@@ -23,6 +23,7 @@ public partial class App
 {
     private bool _navigationInterceptionEnabled;
     private Type? defaultLayout;
+    private Type? catalogLayout;
     private string currentUri = "";
 
 #region MetaFields
@@ -109,7 +110,7 @@ public partial class App
             additionalName = ", DORRIMEX.CMS.Module.Shop";
         }
             
-        defaultLayout = Type.GetType(template + additionalName);
+        catalogLayout = defaultLayout = Type.GetType(template + additionalName);
         if (defaultLayout == null)
         {
             Console.WriteLine("Failed to find layout: "+ template + additionalName);
@@ -212,9 +213,13 @@ public partial class App
         {
             defaultLayout = Type.GetType(WebsiteService?.WebPage?.Page?.Layout);
         }
+        else
+        {
+            defaultLayout = catalogLayout;
+        }
 
-        // A page without its own layout keeps the previous layout; the catalog template is tried
-        // only when none is set.
+        // A page without its own layout shows in the catalog's layout; the catalog template is
+        // tried in Shared.UI only when no layout was found.
         if (defaultLayout == null)
         {
             defaultLayout = Assembly.GetAssembly(typeof(Circuits_2021)).GetType(WebsiteService?.WebPage?.Catalog?.Template);
