@@ -92,6 +92,10 @@ public class MyAccountTests : ProgramContext
         page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
         Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
         page.WaitForAssertion(() => Assert.Contains("United Kingdom", page.Find(".country-select").TextContent));
+        // The picker's first option, United Kingdom, chosen again keeps the country.
+        Act(page, () => page.Find(".country-select a.button").Click());
+        Act(page, () => page.Find(".country-select select").Change(page.Find(".country-select option").GetAttribute("value")));
+        Assert.Equal("United Kingdom", page.Find(".country-select span").TextContent);
         page.InvokeAsync(() => page.Find("#AddressNickname").Change("Work")).Wait();
         page.InvokeAsync(() =>
         {

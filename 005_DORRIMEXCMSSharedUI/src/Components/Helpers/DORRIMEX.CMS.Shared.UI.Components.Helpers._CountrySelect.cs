@@ -56,9 +56,9 @@ public class _CountrySelect : ComponentBase
             builder.AddAttribute(12, "style", "max-width: 100%");
 
             builder.OpenElement(13, "option");
-            builder.AddAttribute(14, "value", "GB");
-            // The fixed first option is selected by Id 77 and carries the value "GB", while list
-            // options carry ISO3 codes.
+            builder.AddAttribute(14, "value", "GBR");
+            // The fixed first option is selected by Id 77 and carries the ISO3 code "GBR", as the
+            // list options do.
             builder.AddAttribute(15, "selected", 77 == Country?.Id.GetValueOrDefault());
             builder.AddContent(16, "United Kingdom");
             builder.CloseElement();
