@@ -36,9 +36,10 @@ public class BasketTests : ShopContext
     }
 
     [Fact]
-    public void Totals_count_child_lines_and_price_the_top_level_lines_and_delivery()
+    public void Totals_count_child_lines_and_price_the_lines_of_every_level_and_delivery()
     {
-        var pitch = new BasketItemDTO { QuantityRequired = 2, UnitPriceIncVat = 30, ChildItems = [new() { QuantityRequired = 3, UnitPriceIncVat = 15 }] };
+        var child = new BasketItemDTO { QuantityRequired = 3, UnitPriceIncVat = 15, ChildItems = [new() { QuantityRequired = 1, UnitPriceIncVat = 5 }] };
+        var pitch = new BasketItemDTO { QuantityRequired = 2, UnitPriceIncVat = 30, ChildItems = [child] };
         var programme = new BasketItemDTO { QuantityRequired = 1, UnitPriceIncVat = 8, ChildItems = [] };
         var basket = new BasketDTO
         {
@@ -47,6 +48,6 @@ public class BasketTests : ShopContext
         };
 
         Assert.Equal(6, basket.TotalItems);
-        Assert.Equal(2 * 30 + 8 + 3.5m, basket.TotalPrice);
+        Assert.Equal(2 * 30 + 3 * 15 + 5 + 8 + 3.5m, basket.TotalPrice);
     }
 }

@@ -29,20 +29,22 @@ namespace DORRIMEX.CMS.Common.DTOs.Basket
         /// </summary>
         public int TotalItems => this.ItemGroups?.Sum(a => a.Items.Sum(b => b.QuantityRequired + b.ChildItems?.Sum(c => c.QuantityRequired) ?? 0)) ?? 0;
         /// <summary>
-        /// Prices top-level items only, plus DeliveryOption once, whatever its quantity. For
-        /// example, 2 × 10.00 with delivery 3.50 gives 23.50. Null when ItemGroups is null.
+        /// Prices the items of every level (each with its child items), plus DeliveryOption once,
+        /// whatever its quantity. For example, 2 × 10.00 with a child item 1 × 5.00 and delivery
+        /// 3.50 gives 28.50. Null when ItemGroups is null.
         /// </summary>
         public decimal? TotalPrice
         {
             get
             {
-                var baseTotal = this.ItemGroups?.Sum(a => a.Items.Sum(b => (b.QuantityRequired * b.UnitPriceIncVat))).GetValueOrDefault();
+                var baseTotal = this.ItemGroups?.Sum(a => ItemsTotal(a.Items));
                 if (this.DeliveryOption != null)
                     return baseTotal + this.DeliveryOption.UnitPriceIncVat;
 
                 return baseTotal;
             }
         }
+        private static decimal ItemsTotal(List<BasketItemDTO> items) => items?.Sum(b => (b.QuantityRequired * b.UnitPriceIncVat ?? 0) + ItemsTotal(b.ChildItems)) ?? 0;
         /// <summary>
         /// True while any item is still being fetched; groups with no items count as not loading.
         /// </summary>
