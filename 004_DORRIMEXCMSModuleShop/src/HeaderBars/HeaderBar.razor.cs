@@ -81,7 +81,7 @@ namespace DORRIMEX.CMS.Module.Shop.HeaderBars
                 {
                     // The item named "MainMenu" is the mobile menu anchor held in _mainMenuItem,
                     // not a link, so it is skipped on the large-screen bar. The popup list further
-                    // down does not skip it.
+                    // down skips it too, with any other item that has no Url to go to.
                     if (menuItem.Name == "MainMenu")
                     {
                         continue;
@@ -297,6 +297,11 @@ namespace DORRIMEX.CMS.Module.Shop.HeaderBars
                 builder.OpenElement(123, "ul");
                 foreach (var item in mainMenu)
                 {
+                    if (string.IsNullOrEmpty(item.Url))
+                    {
+                        continue;
+                    }
+
                     builder.OpenElement(124, "li");
                     builder.OpenElement(125, "a");
                     // item is the foreach variable, which C# scopes to each iteration, so every

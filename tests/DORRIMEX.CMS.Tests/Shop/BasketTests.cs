@@ -1,12 +1,15 @@
+using System.Net.Http.Json;
 using Bunit;
+using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.DTOs.Basket;
 using ShopLayout = DORRIMEX.CMS.Module.Shop.Layouts._2024;
 
 namespace DORRIMEX.CMS.Tests.Shop;
 
 /// <summary>
-/// The Shop layout's header shows the session's basket from the stand-in; its side basket changes
-/// quantities, removes lines and empties after the confirm dialog.
+/// The Shop layout's header shows the session's basket from the stand-in and the catalog's pages in
+/// its menu popup; its side basket changes quantities, removes lines and empties after the confirm
+/// dialog.
 /// </summary>
 public class BasketTests : ShopContext
 {
@@ -33,6 +36,15 @@ public class BasketTests : ShopContext
         Act(layout, () => layout.FindAll(".reveal a.button").Single(a => a.TextContent == "Remove all").Click());
         layout.WaitForAssertion(() => Assert.Contains("You haven't added anything", layout.Find("aside").TextContent));
         Assert.Equal(0, Basket().TotalItems);
+    }
+
+    [Fact]
+    public void Header_menu_popup_offers_the_catalog_pages_but_not_its_anchor()
+    {
+        Website.WebPage.Catalog = Server.GetFromJsonAsync<Catalog>("/demo/catalogs/catalog.json").Result;
+        var layout = Render<ShopLayout>(p => p.Add(l => l.Body, "<p>page</p>"));
+
+        Assert.Equal(["Home", "Shop", "Track days", "My account"], layout.FindAll("#menu-popup li a").Select(a => a.TextContent));
     }
 
     [Fact]
