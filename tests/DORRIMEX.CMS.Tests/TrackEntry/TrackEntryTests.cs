@@ -130,7 +130,9 @@ public class TrackEntryTests : ProgramContext
     {
         SignIn();
         BookNavarraPlace();
-        var summary = Render<_Summary>(p => p.Add(c => c.Widget, new PageWidget()));
+        // The summary page that the layouts' Checkout button opens.
+        Open("/summary");
+        var summary = Render<App>();
         summary.WaitForElement(".cell.large-7 a.button.success");
         Act(summary, () => summary.Find(".cell.large-7 a.button.success").Click());
         Act(summary, () => summary.Find(".reveal input[type=checkbox]").Change(true));
