@@ -220,5 +220,19 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             // Loading is cleared on every path, including when no lookup was made.
             _loading = false;
         }
+
+        /// <summary>
+        /// The wallet links follow the browser's user agent, read once the widget has rendered.
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (firstRender)
+            {
+                var userAgent = await JsRuntime.InvokeAsync<string>("eval", "navigator.userAgent");
+                _isIOS = userAgent.Contains("iPhone") || userAgent.Contains("iPad");
+                _isAndroid = userAgent.Contains("Android");
+                StateHasChanged();
+            }
+        }
     }
 }
