@@ -1,12 +1,15 @@
+using System.Net.Http.Json;
 using Bunit;
+using DORRIMEX.CMS.Common;
 using DORRIMEX.CMS.Common.DTOs.Basket;
 using ShopLayout = DORRIMEX.CMS.Module.Shop.Layouts._2024;
 
 namespace DORRIMEX.CMS.Tests.Shop;
 
 /// <summary>
-/// The Shop layout's header shows the session's basket from the stand-in; its side basket changes
-/// quantities, removes lines and empties after the confirm dialog.
+/// The Shop layout's header shows the session's basket from the stand-in and the catalog's pages in
+/// its menu popup; its side basket changes quantities, removes lines and empties after the confirm
+/// dialog.
 /// </summary>
 public class BasketTests : ShopContext
 {
@@ -36,9 +39,19 @@ public class BasketTests : ShopContext
     }
 
     [Fact]
-    public void Totals_count_child_lines_and_price_the_top_level_lines_and_delivery()
+    public void Header_menu_popup_offers_the_catalog_pages_but_not_its_anchor()
     {
-        var pitch = new BasketItemDTO { QuantityRequired = 2, UnitPriceIncVat = 30, ChildItems = [new() { QuantityRequired = 3, UnitPriceIncVat = 15 }] };
+        Website.WebPage.Catalog = Server.GetFromJsonAsync<Catalog>("/demo/catalogs/catalog.json").Result;
+        var layout = Render<ShopLayout>(p => p.Add(l => l.Body, "<p>page</p>"));
+
+        Assert.Equal(["Home", "Shop", "Track days", "My account"], layout.FindAll("#menu-popup li a").Select(a => a.TextContent));
+    }
+
+    [Fact]
+    public void Totals_count_child_lines_and_price_the_lines_of_every_level_and_delivery()
+    {
+        var child = new BasketItemDTO { QuantityRequired = 3, UnitPriceIncVat = 15, ChildItems = [new() { QuantityRequired = 1, UnitPriceIncVat = 5 }] };
+        var pitch = new BasketItemDTO { QuantityRequired = 2, UnitPriceIncVat = 30, ChildItems = [child] };
         var programme = new BasketItemDTO { QuantityRequired = 1, UnitPriceIncVat = 8, ChildItems = [] };
         var basket = new BasketDTO
         {
@@ -47,6 +60,6 @@ public class BasketTests : ShopContext
         };
 
         Assert.Equal(6, basket.TotalItems);
-        Assert.Equal(2 * 30 + 8 + 3.5m, basket.TotalPrice);
+        Assert.Equal(2 * 30 + 3 * 15 + 5 + 8 + 3.5m, basket.TotalPrice);
     }
 }
