@@ -40,18 +40,20 @@ public class OrderDocumentsTests(ProgramInBrowser program)
     }
 
     [Fact]
-    public async Task The_e_documents_list_the_orders_tickets_with_their_download_links()
+    public async Task The_e_documents_list_the_orders_tickets_with_their_links_and_an_iPhone_gets_the_wallet_passes()
     {
-        var (page, session) = await program.SignedIn("bob@example.com");
+        const string iPhone = "Mozilla/5.0 (iPhone; CPU iPhone OS 17_0 like Mac OS X) AppleWebKit/605.1.15 (KHTML, like Gecko) Version/17.0 Mobile/15E148 Safari/604.1";
+        var (page, session) = await program.SignedIn("bob@example.com", iPhone);
         var orderId = await PaidOrder(session, (Adult, 1));
 
         await page.GotoAsync($"{program.Origin}/e-documents?orderId={orderId}");
 
         var row = page.Locator(".e-documents-container .row");
         await Expect(row.Locator(".product-name")).ToHaveTextAsync("Admission Adult");
-        var download = await row.Locator("a.button").GetAttributeAsync("href");
-        var pdf = await session.GetAsync(download);
-        Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
         Assert.EndsWith($"/api/eDocument/PdfAll/{orderId}/en", await page.Locator("a.button.large").GetAttributeAsync("href"));
+        Assert.EndsWith($"/api/eDocument/AppleAll/{orderId}/en", await page.Locator(".grid-x > .cell > a.add-to-wallet.apple").GetAttributeAsync("href"));
+        var pdf = await session.GetAsync(await row.Locator(".icon a").GetAttributeAsync("href"));
+        var pass = await session.GetAsync(await row.Locator("a.add-to-wallet.apple").GetAttributeAsync("href"));
+        Assert.Equal(("application/pdf", "application/vnd.apple.pkpass"), (pdf.Content.Headers.ContentType.MediaType, pass.Content.Headers.ContentType.MediaType));
     }
 }

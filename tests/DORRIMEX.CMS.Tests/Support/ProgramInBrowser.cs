@@ -51,9 +51,9 @@ public sealed class ProgramInBrowser : IAsyncLifetime
     }
 
     /// <summary>A visitor signed in as a seed customer.</summary>
-    public async Task<(IPage Page, HttpClient Session)> SignedIn(string email = "alice@example.com")
+    public async Task<(IPage Page, HttpClient Session)> SignedIn(string email = "alice@example.com", string userAgent = null)
     {
-        var visitor = await Visitor();
+        var visitor = await Visitor(userAgent);
         (await visitor.Session.PostAsJsonAsync("/api/Account/LogIn", new { email, password = "Password123!", keepLoggedIn = false })).EnsureSuccessStatusCode();
         return visitor;
     }
