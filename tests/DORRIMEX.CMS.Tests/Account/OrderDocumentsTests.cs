@@ -1,5 +1,6 @@
 using System.Net.Http.Json;
 using DORRIMEX.CMS.Tests.Support;
+using static DORRIMEX.CMS.Tests.Shop.ShopContext;
 using static Microsoft.Playwright.Assertions;
 
 namespace DORRIMEX.CMS.Tests.Account;
@@ -11,10 +12,8 @@ namespace DORRIMEX.CMS.Tests.Account;
 [Collection("Browser")]
 public class OrderDocumentsTests(ProgramInBrowser program)
 {
-    private const string Adult = "20000000-0000-0000-0000-000000000001", Programme = "20000000-0000-0000-0000-000000000010";
-
     /// <summary>An order of the basket, paid by card and confirmed at the stand-in.</summary>
-    private async Task<Guid> PaidOrder(HttpClient session, params (string ItemId, int Quantity)[] lines)
+    private async Task<Guid> PaidOrder(HttpClient session, params (Guid ItemId, int Quantity)[] lines)
     {
         foreach (var (itemId, quantity) in lines)
             await session.PostAsJsonAsync("/api/Basket/AddProductVariant?promoCode=", new { itemId, quantityRequired = quantity });

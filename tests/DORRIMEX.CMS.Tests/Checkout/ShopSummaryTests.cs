@@ -12,7 +12,7 @@ public class ShopSummaryTests(ProgramInBrowser program)
     public async Task The_basket_column_follows_a_recommended_product_added()
     {
         var (page, session) = await program.SignedIn("bob@example.com");
-        await session.PostAsJsonAsync("/api/Basket/AddProductVariant?promoCode=", new { itemId = "20000000-0000-0000-0000-000000000001", quantityRequired = 1 });
+        await session.PostAsJsonAsync("/api/Basket/AddProductVariant?promoCode=", new { itemId = Shop.ShopContext.Adult, quantityRequired = 1 });
         await page.GotoAsync(program.Origin + "/track-entry/summary");
 
         var programme = page.Locator(".recommended-product", new() { HasText = "Official programme" });
