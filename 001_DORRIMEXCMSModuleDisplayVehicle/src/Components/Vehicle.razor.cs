@@ -136,7 +136,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             builder.AddAttribute(40, "class", "cell shrink show-for-medium");
             builder.OpenElement(41, "div");
             builder.AddAttribute(42, "class", "image-container");
-            if (!string.IsNullOrEmpty(DisplayCar.ThumbnailUrl))
+            if (!string.IsNullOrEmpty(DisplayCar?.ThumbnailUrl))
             {
                 builder.OpenElement(43, "img");
                 builder.AddAttribute(44, "src", DisplayCar.ThumbnailUrl);
@@ -148,8 +148,8 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             {
                 builder.OpenElement(47, "img");
                 builder.AddAttribute(48, "src", "https://images.vehicle-media.example/images/dmv-vehicle-placeholder.jpg");
-                builder.AddAttribute(49, "title", DisplayCar.Registration);
-                builder.AddAttribute(50, "alt", "Picture of " + DisplayCar.Registration);
+                builder.AddAttribute(49, "title", DisplayCar?.Registration);
+                builder.AddAttribute(50, "alt", "Picture of " + DisplayCar?.Registration);
                 builder.CloseElement();
             }
             builder.CloseElement();
@@ -197,7 +197,10 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
                     builder.AddMarkupContent(70, " ");
                     builder.OpenComponent<_VariantPrice>(71);
                     builder.AddComponentParameter(72, "Variant", product);
-                    builder.AddComponentParameter(73, "DiscountPercent", Group.DiscountPercent);
+                    if (Group != null)
+                    {
+                        builder.AddComponentParameter(73, "DiscountPercent", Group.DiscountPercent);
+                    }
                     builder.CloseComponent();
                     builder.CloseElement();
                     builder.CloseElement();
@@ -208,7 +211,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
 
             // Entries that OnClickSelected adds locally carry InProgress. They only appear as
             // highlighted day buttons and are left out of this list.
-            if (ShowApplications && DisplayCar.AssignedEventProducts.Any(ep => ep.Status != eEntryStatus.InProgress))
+            if (ShowApplications && DisplayCar?.AssignedEventProducts.Any(ep => ep.Status != eEntryStatus.InProgress) == true)
             {
                 builder.AddMarkupContent(74, "<div class=\"cell small-12 header\"><span>Current Applications</span></div>");
                 foreach (var eventProduct in DisplayCar.AssignedEventProducts.Where(ep => ep.Status != eEntryStatus.InProgress))
