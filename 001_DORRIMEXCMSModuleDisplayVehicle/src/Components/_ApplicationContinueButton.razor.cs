@@ -67,8 +67,8 @@ public class _ApplicationContinueButton : ComponentBase
             }
             
             // The next-step URL is Base64 encoded so it fits in one path segment, e.g. "/next"
-            // becomes "L25leHQ=". Standard Base64 can contain '/' and '+'.
-            var base64String = Convert.ToBase64String(Encoding.UTF8.GetBytes(Widget.NextStepUrl));
+            // becomes "L25leHQ=", escaped because standard Base64 can contain '/' and '+'.
+            var base64String = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(Widget.NextStepUrl)));
             
             string url = $"https://connect.portal.example/Basket/DisplayVehicle/{basketId}/{base64String}";
             NavManager.NavigateTo(url, forceLoad: false);
