@@ -77,7 +77,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components;
             var remaining = allocated - approved;
 
             // A null allocation makes remaining null, so both tests fail and the code carries on;
-            // the approved == 0 test then returns "good" when nothing is approved yet.
+            // the next test then returns "good".
             if (allocated == 0 || remaining == 0)
             {
                 return "sold-out";
@@ -85,7 +85,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components;
 
             // Returning here when nothing is approved also keeps the percentage below from
             // dividing by zero.
-            if (approved == 0)
+            if (approved == 0 || remaining == null)
             {
                 return "good";
             }
