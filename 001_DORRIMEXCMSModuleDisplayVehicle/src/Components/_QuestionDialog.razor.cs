@@ -144,13 +144,13 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             // The "disabled" class on the button is only styling, so the rule is checked again
             // here.
             if (_saveDisabled) return;
-            // SetResult throws if tcs has already been completed, for example by a double click
-            // before the dialog hides.
-            tcs.SetResult(_QAs.Select(a => a.A).ToList());
+            // Only the first result is kept if tcs has already been completed, for example by a
+            // double click before the dialog hides.
+            tcs.TrySetResult(_QAs.Select(a => a.A).ToList());
         }
         void Cancel()
         {
-            tcs.SetResult(null);
+            tcs.TrySetResult(null);
         }
     }
 }
