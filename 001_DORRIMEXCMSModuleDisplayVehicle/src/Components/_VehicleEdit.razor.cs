@@ -235,6 +235,9 @@ public class _VehicleEdit : ComponentBase
     /// </summary>
     private async Task OnValidSubmit()
     {
+        if (_saving)
+            return;
+
         _saving = true;
         StateHasChanged();
 
