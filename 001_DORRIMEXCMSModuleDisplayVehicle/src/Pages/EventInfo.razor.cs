@@ -119,9 +119,9 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Pages
 
             builder.OpenElement(22, "div");
             builder.AddAttribute(23, "class", "grid-container");
-            // _isEventOnSale starts as true. Until the first parameter set finishes, the on-sale
-            // branch runs and reads _eventInfoPage with the null-forgiving operator.
-            if (_isEventOnSale)
+            // _isEventOnSale starts as true. The on-sale branch runs only once _eventInfoPage has
+            // been found, and neither branch renders while it is missing.
+            if (_isEventOnSale && _eventInfoPage != null)
             {
                 // Price tables, when present, replace the flat list of base packages. Only the
                 // base packages get prices from the refresh above.
@@ -132,7 +132,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Pages
 
                 RenderApplySection(builder);
             }
-            else
+            else if (!_isEventOnSale)
             {
                 builder.AddMarkupContent(24, "<h3>The application deadline has now passed.</h3>");
                 builder.AddMarkupContent(25, "<p>Please check our <a href=\"/calendar\">calendar</a> for other events to display at</p>\r\n            <br>");
@@ -260,6 +260,9 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Pages
 
         private void RenderInfoBar(RenderTreeBuilder builder)
         {
+            if (_eventInfoPage == null)
+                return;
+
             builder.OpenElement(70, "div");
             builder.AddAttribute(71, "class", "info-bar");
 
@@ -278,8 +281,8 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Pages
             builder.AddAttribute(81, "class", "cell small-12");
             builder.OpenElement(82, "div");
             builder.AddAttribute(83, "class", "text");
-            // DisplayInfoText is output as raw markup. The info bar renders on every pass, with no
-            // null or empty check here.
+            // DisplayInfoText is output as raw markup. The info bar renders whenever the widget is
+            // loaded, with no null or empty check on the text.
             builder.AddContent(84, (MarkupString)_eventInfoPage.DisplayInfoText);
             builder.CloseElement();
             builder.CloseElement();
@@ -472,7 +475,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Pages
         {
             // This uses the same empty check as the link in the apply section, so the modal exists
             // only when its opening link does.
-            if (string.IsNullOrEmpty(_eventInfoPage!.SeasonPassHolderPromoCode))
+            if (string.IsNullOrEmpty(_eventInfoPage?.SeasonPassHolderPromoCode))
                 return;
 
             builder.OpenComponent<_Modal>(400);
