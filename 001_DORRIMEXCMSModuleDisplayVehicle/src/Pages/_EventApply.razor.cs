@@ -18,8 +18,8 @@ public partial class _EventApply
 
     protected override void OnParametersSet()
     {
-        // An empty widget list returns early and keeps the previous _eventApply.
-        if (WebsiteService?.WebPage?.Page?.Widgets.Count == 0)
+        // A missing page or an empty widget list returns early and keeps the previous _eventApply.
+        if ((WebsiteService?.WebPage?.Page?.Widgets.Count ?? 0) == 0)
         {
             return;
         }
