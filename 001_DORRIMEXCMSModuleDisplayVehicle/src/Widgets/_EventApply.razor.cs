@@ -131,7 +131,7 @@ public partial class _EventApply : ComponentBase, IDisposable
     {
         // Only the tab is updated here, with no re-render request.
         string tabId = HttpUtility.ParseQueryString(new Uri(NavManager.Uri).Query.ToLower()).Get("tab");
-        _tabPage = string.IsNullOrEmpty(tabId) ? eTabPageType.GARAGE : Enum.Parse<eTabPageType>(tabId, true);
+        _tabPage = !string.IsNullOrEmpty(tabId) && Enum.TryParse(tabId, true, out eTabPageType tab) ? tab : eTabPageType.GARAGE;
     }
     public void Dispose()
     {
