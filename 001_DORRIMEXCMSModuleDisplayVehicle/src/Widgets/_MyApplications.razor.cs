@@ -32,9 +32,8 @@ public partial class _MyApplications : ComponentBase
 
         _vehicles = await DisplayCarService.GetVehicles();
         string tabId = HttpUtility.ParseQueryString(new Uri(NavManager.Uri).Query.ToLower()).Get("tab");
-        // An unrecognised tab value makes Enum.Parse throw during initialisation; absent means
-        // garage.
-        _tabPage = string.IsNullOrEmpty(tabId) ? eTabPageType.GARAGE : Enum.Parse<eTabPageType>(tabId, true);
+        // An absent or unrecognised tab value means garage.
+        _tabPage = !string.IsNullOrEmpty(tabId) && Enum.TryParse<eTabPageType>(tabId, true, out var parsedTab) ? parsedTab : eTabPageType.GARAGE;
         _loading = false;
     }
     private async Task OnTabPageChanged(eTabPageType tab)
