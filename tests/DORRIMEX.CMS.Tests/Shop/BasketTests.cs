@@ -61,5 +61,9 @@ public class BasketTests : ShopContext
 
         Assert.Equal(6, basket.TotalItems);
         Assert.Equal(2 * 30 + 3 * 15 + 5 + 8 + 3.5m, basket.TotalPrice);
+
+        // A line that comes without a child list still counts its own quantity.
+        programme.ChildItems = null;
+        Assert.Equal(6, basket.TotalItems);
     }
 }

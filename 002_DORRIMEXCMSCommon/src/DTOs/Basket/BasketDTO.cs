@@ -27,7 +27,7 @@ namespace DORRIMEX.CMS.Common.DTOs.Basket
         /// Counts each top-level item's quantity together with the quantities of its direct child
         /// items.
         /// </summary>
-        public int TotalItems => this.ItemGroups?.Sum(a => a.Items.Sum(b => b.QuantityRequired + b.ChildItems?.Sum(c => c.QuantityRequired) ?? 0)) ?? 0;
+        public int TotalItems => this.ItemGroups?.Sum(a => a.Items.Sum(b => b.QuantityRequired + (b.ChildItems?.Sum(c => c.QuantityRequired) ?? 0))) ?? 0;
         /// <summary>
         /// Prices the items of every level (each with its child items), plus DeliveryOption once,
         /// whatever its quantity. For example, 2 × 10.00 with a child item 1 × 5.00 and delivery
@@ -67,7 +67,7 @@ namespace DORRIMEX.CMS.Common.DTOs.Basket
                 string res = this.ItemGroups.FirstOrDefault(a => a.NeedsToPickSpots)?.Items?.FirstOrDefault(b => b.NeedsToPickSpots)?.SpotName;
 
                 if (string.IsNullOrEmpty(res))
-                    return this.ItemGroups.FirstOrDefault(a => a.NeedsToPickSpots)?.Items?.SelectMany(a=>a.ChildItems)?.FirstOrDefault(b => b.NeedsToPickSpots)?.SpotName;
+                    return this.ItemGroups.FirstOrDefault(a => a.NeedsToPickSpots)?.Items?.Where(a => a.ChildItems != null).SelectMany(a=>a.ChildItems)?.FirstOrDefault(b => b.NeedsToPickSpots)?.SpotName;
 
                 return res;
             }
