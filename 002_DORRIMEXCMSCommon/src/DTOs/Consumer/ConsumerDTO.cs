@@ -78,11 +78,11 @@ namespace DORRIMEX.CMS.Common.DTOs.Consumer
         }
 
         /// <summary>
-        /// Turns each line break into an HTML break tag; the text itself is not HTML-encoded.
+        /// HTML-encodes the text and turns each line break into an HTML break tag.
         /// </summary>
         public static string ToHtmlNewLineFormattedString(this AddressDTO address)
         {
-            return address.ToNewLineBreakString().Replace("\r\n", "<br />");
+            return System.Net.WebUtility.HtmlEncode(address.ToNewLineBreakString()).Replace("\r\n", "<br />");
         }
     }
 
