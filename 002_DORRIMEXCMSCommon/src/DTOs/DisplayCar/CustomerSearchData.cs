@@ -53,7 +53,7 @@ namespace DORRIMEX.CMS.Common.DTOs.DisplayCar
             /// <summary>
             /// Informs if no search filter has been specified (used to clear the search results)
             /// </summary>
-            public bool Empty => string.IsNullOrWhiteSpace(FirstName + Surname + EmailAddress + Postcode + Registration + OrderId);
+            public bool Empty => string.IsNullOrWhiteSpace(FirstName + Surname + EmailAddress + Postcode + PhoneNumber + Registration + OrderId);
         }
 
         /// <summary>
