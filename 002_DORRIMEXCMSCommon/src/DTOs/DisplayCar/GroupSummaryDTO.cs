@@ -24,7 +24,6 @@ namespace DORRIMEX.CMS.Common.DTOs.DisplayCar
         /// <summary>
         /// Determines if this is a hidden group
         /// </summary>
-        [StringLength(200)]
         public bool IsHidden { get; set; }
 
         /// <summary>
