@@ -80,9 +80,9 @@ namespace DORRIMEX.CMS.Common.DTOs.Event
 
         /// <summary>
         /// Venue name with the circuit layout in brackets, e.g. FullName "Main" and CircuitLayout
-        /// "GP" give "Main (GP)". Venue is dereferenced without a null check, so reading this
-        /// throws NullReferenceException when Venue is null. A null CircuitLayout gives "Main ()".
+        /// "GP" give "Main (GP)". A null Venue leaves the name part empty, giving " (GP)".
+        /// A null CircuitLayout gives "Main ()".
         /// </summary>
-        public string? VenueCircuitLayout => Venue.FullName + " (" + CircuitLayout + ")";
+        public string? VenueCircuitLayout => Venue?.FullName + " (" + CircuitLayout + ")";
     }
 }
