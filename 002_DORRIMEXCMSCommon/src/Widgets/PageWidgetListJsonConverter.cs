@@ -47,7 +47,7 @@ namespace DORRIMEX.CMS.Common.Widgets
                     {
                         // Maps names stored under the Core domain namespace onto this assembly's
                         // namespace before the type lookup.
-                        typeDiscriminator = typeDiscriminator.Replace("DORRIMEX.Core.Domain.CMS.Widgets", "DORRIMEX.CMS.Common");
+                        typeDiscriminator = typeDiscriminator.Replace("DORRIMEX.Core.Domain.CMS.Widgets", "DORRIMEX.CMS.Common.Widgets");
                         // Type.GetType with a name that has no assembly part searches only the
                         // calling assembly and core library, so widget types must be found from
                         // here.

@@ -18,12 +18,15 @@ public class PageWidgetListJsonConverterTests
         var page = JsonSerializer.Deserialize<CatalogPage>("""
             {"name":"index","template":"Shared._Blank","widgets":[
               {"typeDiscriminator":"DORRIMEX.CMS.Common.Widgets.PageWidget","template":"Shared._BasicNoMarkup","html":"<h1>Hi</h1>"},
-              {"typeDiscriminator":"DORRIMEX.CMS.Common.Widgets.Shared.RedirectToUrl","template":"Shared._RedirectToUrl","url":"/x"}]}
+              {"typeDiscriminator":"DORRIMEX.CMS.Common.Widgets.Shared.RedirectToUrl","template":"Shared._RedirectToUrl","url":"/x"},
+              {"typeDiscriminator":"DORRIMEX.Core.Domain.CMS.Widgets.Shared.RedirectToUrl","template":"Shared._RedirectToUrl","url":"/y"}]}
             """, Web);
 
-        Assert.Equal(2, page.Widgets.Count);
+        Assert.Equal(3, page.Widgets.Count);
         Assert.Equal("<h1>Hi</h1>", page.Widgets[0].Html);
         Assert.Equal("/x", Assert.IsType<RedirectToUrl>(page.Widgets[1]).Url);
+        // Stored under the older Core domain namespace.
+        Assert.Equal("/y", Assert.IsType<RedirectToUrl>(page.Widgets[2]).Url);
     }
 
     [Fact]
