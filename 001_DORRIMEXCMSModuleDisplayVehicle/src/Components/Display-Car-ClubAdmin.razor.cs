@@ -33,8 +33,9 @@ public partial class _ClubAdmin
             _uploadedImgUrl = null;
         }
 
-        // The returned club replaces the local one, so edits show the stored values.
-        Club = await DisplayCarService.UpdateClub(Club);
+        // The returned club replaces the local one, so edits show the stored values; on a refused
+        // update the local one stays.
+        Club = await DisplayCarService.UpdateClub(Club) ?? Club;
 
         _saving = false;
         // Needed because an async void handler is not awaited by the framework's re-render.

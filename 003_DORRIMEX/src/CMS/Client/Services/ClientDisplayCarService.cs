@@ -141,12 +141,15 @@ namespace CMS.Client.Services
         }
 
         /// <summary>
-        /// Throws NullReferenceException if no handler has subscribed, since the event is invoked
-        /// without a null check.
+        /// Does nothing if no handler has subscribed.
         /// </summary>
         public async Task NotifyRefreshVehicles()
         {
-            await OnRefreshVehicles(null, null);
+            var handler = OnRefreshVehicles;
+            if (handler != null)
+            {
+                await handler(null, null);
+            }
         }
 
         public async Task UpdateApplication(ApplicationDTO application)
@@ -241,11 +244,15 @@ namespace CMS.Client.Services
         }
 
         /// <summary>
-        /// The status is not checked, so an error body is parsed as a ClubDTO.
+        /// Returns null on a non-success status.
         /// </summary>
         public async Task<ClubDTO> UpdateClub(ClubDTO clubDTO)
         {
             HttpResponseMessage response = await _httpClient.PostAsync($"/api/DisplayCar/UpdateClub", JsonContent.Create(clubDTO));
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
             var club = await response.Content.ReadFromJsonAsync<ClubDTO>();
             return club;
         }
