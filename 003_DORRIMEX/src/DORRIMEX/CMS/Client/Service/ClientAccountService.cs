@@ -192,9 +192,10 @@ namespace DORRIMEX.CMS.Client.Service
                 return [];
             }
 
-            // A pair without '=' makes s[1] throw, a value containing '=' is cut at the first one,
-            // and a repeated name makes ToDictionary throw.
-            return cookies.Split(';').Select(item => item.Split('=')).ToDictionary(s => s[0].Trim(), s => s[1].Trim());
+            // A pair without '=' is skipped, a value is split only at its first '=', and for a
+            // repeated name the first occurrence is kept.
+            return cookies.Split(';').Select(item => item.Split('=', 2)).Where(s => s.Length == 2)
+                .GroupBy(s => s[0].Trim()).ToDictionary(g => g.Key, g => g.First()[1].Trim());
         }
 
         public async Task<LoginResponseDTO> Login(string username, string password, bool keepLoggedIn)
@@ -213,8 +214,11 @@ namespace DORRIMEX.CMS.Client.Service
 
                 var result = await response.Content.ReadFromJsonAsync<LoginResponseDTO>()!;
 
-                // _clientHttpService is not initialised here, so if no earlier call has resolved
-                // it this throws and the catch returns error.
+                if (_clientHttpService is null)
+                {
+                    _clientHttpService = _serviceProvider.GetRequiredService<ClientHttpService>();
+                }
+
                 _clientHttpService.AddSessionToken(result.SessionId);
 
                 return await PerformLogin(result);
