@@ -53,8 +53,7 @@ namespace DORRIMEX.CMS.Client.Services
         }
 
         /// <summary>
-        /// Returns null only when the body deserialises to null; an empty Items list makes First
-        /// throw.
+        /// Returns null when the body deserialises to null or holds no Items.
         /// </summary>
         public async Task<AddressDTO?> Retrieve(string id)
         {
@@ -64,7 +63,7 @@ namespace DORRIMEX.CMS.Client.Services
             url += $"&Id={HttpUtility.UrlEncode(id)}";
 
             var address = await _httpClient.GetFromJsonAsync<VMRetrieveResponse>(url);
-            if(address != null)
+            if(address?.Items?.Count > 0)
             {
                 // Only the first item is mapped, and Line3 to Line5 are not copied into the
                 // address.
