@@ -279,6 +279,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 				CheckoutInfo.ValidationErrors.Add(L["Cardholder name should not be empty."]);
 				CheckoutInfo.NotifyValidationUpdates();
 
+				StateHasChanged();
 				return;
 			}
 
@@ -402,9 +403,11 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 
 			string result = await PaymentService.VerifyPaymentRequest(_paymentRequest.Id.Value, challengeResponse);
 
-			// On a null result _paying stays true, so the overlay remains visible.
+			// On a null result the attempt ends and the overlay closes.
 			if (result == null)
 			{
+				_paying = false;
+
 				CheckoutInfo.ValidationErrors.Add(L["Error Verify - Unknown"]);
 				CheckoutInfo.NotifyValidationUpdates();
 
@@ -505,6 +508,13 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 				catch (Exception)
 				{
 					Console.WriteLine("ERROR - unknown exception");
+
+					CheckoutInfo.ValidationErrors.Add(L["Error Process - Critical"]);
+					CheckoutInfo.NotifyValidationUpdates();
+
+					_paying = false;
+					await InvokeAsync(StateHasChanged);
+					return;
 				}
 
 				// Navigate to success page
