@@ -70,6 +70,7 @@ public partial class _Method_Voucher : PaymentMethodBase
                     // The voucher is already applied at this point, so listeners are told to
                     // refresh even though confirmation failed.
                     CheckoutInfo.NotifyAmountOutstanding();
+                    _applying = false;
                     return;
                 }
             }
