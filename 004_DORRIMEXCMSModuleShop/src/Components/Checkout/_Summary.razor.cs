@@ -349,7 +349,7 @@ public class _Summary : ComponentBase
         // a click while terms are outstanding only opens the terms modal and never sets the busy
         // flag. Once every item is accepted, the modal's own Checkout button calls this method
         // again and passes this check.
-        if (_summary.Prerequisites.Any(x => !x.Accepted))
+        if (_summary?.Prerequisites?.Any(x => !x.Accepted) == true)
         {
             _showPrerequisite = true;
             return;
