@@ -78,7 +78,7 @@ public class _BaseProductPrice: ComponentBase {
                     builder.CloseElement();
                 }
 
-                if (!string.IsNullOrEmpty(reductionDesc)) {
+                if (ShowPriceReductionDesc && !string.IsNullOrEmpty(reductionDesc)) {
                     builder.OpenElement(16, "span");
                     builder.AddAttribute(17, "class", "reduction-text");
                     builder.AddContent(18, reductionDesc);
