@@ -24,6 +24,7 @@ public class _2024 : LayoutComponentBase, IDisposable
     private BasketDTO _basket;
     private bool _headerIsStuck = false;
     private bool _setup = false;
+    private DotNetObjectReference<_2024> _objRef;
 
     [Inject]
     private IStringLocalizer<_2024> L { get; set; }
@@ -151,7 +152,8 @@ public class _2024 : LayoutComponentBase, IDisposable
             _setup = true;
 
             // The object reference lets the script call IsIntersecting back on this instance.
-            await JSRuntime.InvokeVoidAsync("window.setupWatcher", "scroll-check", DotNetObjectReference.Create(this));
+            _objRef = DotNetObjectReference.Create(this);
+            await JSRuntime.InvokeVoidAsync("window.setupWatcher", "scroll-check", _objRef);
         }
     }
 
@@ -167,5 +169,6 @@ public class _2024 : LayoutComponentBase, IDisposable
     public void Dispose()
     {
         BasketService.OnBasketUpdated -= OnBasketUpdated;
+        _objRef?.Dispose();
     }
 }
