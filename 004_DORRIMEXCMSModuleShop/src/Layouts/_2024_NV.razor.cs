@@ -26,6 +26,7 @@ public class _2024_NV : LayoutComponentBase, IDisposable
     private BasketDTO _basket;
     private bool _headerIsStuck = false;
     private bool _setup = false;
+    private DotNetObjectReference<_2024_NV> _objRef;
 
     [Inject]
     private IStringLocalizer<_2024> L { get; set; }
@@ -156,7 +157,8 @@ public class _2024_NV : LayoutComponentBase, IDisposable
             _setup = true;
 
             // The object reference lets the script call IsIntersecting back on this instance.
-            await JSRuntime.InvokeVoidAsync("window.setupWatcher", "scroll-check", DotNetObjectReference.Create(this));
+            _objRef = DotNetObjectReference.Create(this);
+            await JSRuntime.InvokeVoidAsync("window.setupWatcher", "scroll-check", _objRef);
         }
     }
 
@@ -172,5 +174,6 @@ public class _2024_NV : LayoutComponentBase, IDisposable
     public void Dispose()
     {
         BasketService.OnBasketUpdated -= OnBasketUpdated;
+        _objRef?.Dispose();
     }
 }
