@@ -187,10 +187,10 @@ namespace DORRIMEX.CMS.Module.Shop.Pages
             {
                 builder.OpenElement(46, "div");
                 // The extra class lets the stylesheet handle step bars with seven or more steps.
-                builder.AddAttribute(47, "class", "tab-bar " + (_checkoutJourney.Steps?.Count > 6 ? "more-than-6" : ""));
+                builder.AddAttribute(47, "class", "tab-bar " + (_checkoutJourney?.Steps?.Count > 6 ? "more-than-6" : ""));
                 builder.OpenElement(48, "div");
                 builder.AddAttribute(49, "class", "grid-x ");
-                if (_checkoutJourney.Steps?.Count > 0)
+                if (_checkoutJourney?.Steps?.Count > 0)
                 {
                     foreach (var step in _checkoutJourney.Steps)
                     {
@@ -356,7 +356,7 @@ namespace DORRIMEX.CMS.Module.Shop.Pages
                 _checkoutJourney = WebsiteService?.WebPage?.Page?.Widgets?.OfType<CheckoutJourney>().FirstOrDefault();
                 if (_checkoutJourney != null) { _checkoutJourney.ShouldRender = false; }
 
-                if (_checkoutJourney.Steps == null)
+                if (_checkoutJourney != null && _checkoutJourney.Steps == null)
                 {
                     _checkoutJourney.Steps = new();
                 }
@@ -453,7 +453,7 @@ namespace DORRIMEX.CMS.Module.Shop.Pages
         {
             // Clicks on later steps are ignored. Moving forward goes through the step buttons
             // instead.
-            if(step.Number > _step.Number) { return; }
+            if(_step == null || step.Number > _step.Number) { return; }
             OnChangeStep(step.Number);
         }
 
