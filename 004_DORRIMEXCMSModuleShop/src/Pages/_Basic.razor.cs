@@ -27,8 +27,9 @@ namespace DORRIMEX.CMS.Module.Shop.Pages
 
         protected override void OnParametersSet()
         {
-            // Leaves any earlier BasicPageInfo in place when the page has no widget list; an empty
-            // list does the same.
+            // Clears any earlier BasicPageInfo; when the page has no widget list, or an empty one,
+            // none is set.
+            _basicPageInfo = null;
             if (WebsiteService?.WebPage?.Page?.Widgets == null) return;
             if (WebsiteService?.WebPage.Page.Widgets.Count > 0)
             {
