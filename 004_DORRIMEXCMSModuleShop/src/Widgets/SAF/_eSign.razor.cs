@@ -62,6 +62,10 @@ public partial class _eSign : ComponentBase
             _jsModule = module;
             await _jsModule.InvokeVoidAsync("init");
             _jsInitialsed = true;
+            if (_saf?.HasImage == true)
+            {
+                await _jsModule.InvokeVoidAsync("hasSignature");
+            }
         }
     }
 
