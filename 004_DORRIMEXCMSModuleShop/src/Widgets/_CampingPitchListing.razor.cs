@@ -297,6 +297,7 @@ public class _CampingPitchListing : ProductListingBase
             // later press.
             _adding = false;
             ToastService.ShowToast(L1["Continue Warning Message"], ToastLevel.Warning, 10, true);
+            _showWarning = true;
             _disabled = true;
             await Task.Delay(500);
             _disabled = false;
