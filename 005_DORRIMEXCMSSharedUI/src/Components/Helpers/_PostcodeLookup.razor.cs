@@ -366,7 +366,14 @@ public class _PostcodeLookup : ComponentBase, IDisposable
         // marshals its re-render through InvokeAsync rather than calling StateHasChanged directly.
         _typeTimer.Elapsed += async (object source, System.Timers.ElapsedEventArgs e) =>
         {
-            await SearchResults();
+            try
+            {
+                await SearchResults();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
         };
         _typeTimer.AutoReset = false;
         // Enabling here starts one countdown at initialisation, so SearchResults runs once about a
