@@ -42,6 +42,7 @@ public class _QuantitySelect : ComponentBase
             {
                 // The click goes through the InputValue setter, so the stock, limit and minimum
                 // checks apply to button presses as well.
+                if (Disabled) return;
                 InputValue = (Variant.QuantityRequired - 1).ToString();
             }));
             builder.AddMarkupContent(8, "<i class=\"fas fa-minus\"></i>");
@@ -59,6 +60,7 @@ public class _QuantitySelect : ComponentBase
         builder.AddAttribute(15, "disabled", !CanIncrease);
         builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
+            if (Disabled) return;
             InputValue = (Variant.QuantityRequired + 1).ToString();
         }));
         builder.AddMarkupContent(17, "<i class=\"fas fa-plus\"></i>");
