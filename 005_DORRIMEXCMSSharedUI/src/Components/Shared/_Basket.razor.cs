@@ -294,9 +294,9 @@ public class _Basket : ComponentBase, IDisposable
     {
         // The countdown runs only for a basket that has an expiry and at least one item. Otherwise
         // the countdown is cleared and the timer stopped.
-        if (BasketDTO?.Expiry != null && BasketDTO?.TotalItems > 0)
+        if (basket?.Expiry != null && basket?.TotalItems > 0)
         {
-            var expiry = BasketDTO.Expiry;
+            var expiry = basket.Expiry;
             // Each update recomputes the remaining time from the current UTC clock. This corrects
             // any drift from the per-second decrements.
             _timeTillExpire = expiry - DateTime.UtcNow;
@@ -388,6 +388,13 @@ public class _Basket : ComponentBase, IDisposable
     {
         // The counterpart to the subscription in OnInitialized.
         BasketService.OnBasketUpdated -= OnBasketUpdated;
+
+        if (_timer != null)
+        {
+            _timer.Elapsed -= OnTimedEvent;
+            _timer.Stop();
+            _timer.Dispose();
+        }
     }
 
     private sealed class InteractiveWebAssemblyRenderModeAttribute : RenderModeAttribute
