@@ -20,6 +20,7 @@ public static class JwtParser
 
   private static byte[] ParseBase64WithoutPadding(string base64)
   {
+    base64 = base64.Replace('-', '+').Replace('_', '/');
     // Restores stripped padding, e.g. length 23 (23 % 4 = 3) gets one "=".
     switch (base64.Length % 4)
     {
