@@ -45,11 +45,15 @@ namespace DORRIMEX.CMS.Shared.UI.Validators
                 // Next-of-kin address lines follow the same limits as the participant's own
                 // address: line 1 and postcode are required and every field is capped at 100
                 // characters.
-                RuleFor(r => r.NextOfKin.Address.Line1).NotEmpty().WithMessage(r => $"You must enter your next of kin line 1 address").MaximumLength(100).WithMessage("Your next of kin line 1 address cannot be longer than 100 characters in length");
-                RuleFor(r => r.NextOfKin.Address.Line2).MaximumLength(100).WithMessage("Your next of kin line 2 address cannot be longer than 100 characters in length");
-                RuleFor(r => r.NextOfKin.Address.Town).MaximumLength(100).WithMessage("Your next of kin town cannot be longer than 100 characters in length");
-                RuleFor(r => r.NextOfKin.Address.County).MaximumLength(100).WithMessage("Your next of kin county cannot be longer than 100 characters in length");
-                RuleFor(r => r.NextOfKin.Address.Postcode).NotEmpty().WithMessage(r => $"You must enter your next of kin post code").MaximumLength(100).WithMessage("Your next of kin postcode cannot be longer than 100 characters in length");
+                RuleFor(r => r.NextOfKin.Address).NotNull().WithMessage(r => $"You must enter your next of kin address");
+                When(r => r.NextOfKin.Address is not null, () =>
+                {
+                    RuleFor(r => r.NextOfKin.Address.Line1).NotEmpty().WithMessage(r => $"You must enter your next of kin line 1 address").MaximumLength(100).WithMessage("Your next of kin line 1 address cannot be longer than 100 characters in length");
+                    RuleFor(r => r.NextOfKin.Address.Line2).MaximumLength(100).WithMessage("Your next of kin line 2 address cannot be longer than 100 characters in length");
+                    RuleFor(r => r.NextOfKin.Address.Town).MaximumLength(100).WithMessage("Your next of kin town cannot be longer than 100 characters in length");
+                    RuleFor(r => r.NextOfKin.Address.County).MaximumLength(100).WithMessage("Your next of kin county cannot be longer than 100 characters in length");
+                    RuleFor(r => r.NextOfKin.Address.Postcode).NotEmpty().WithMessage(r => $"You must enter your next of kin post code").MaximumLength(100).WithMessage("Your next of kin postcode cannot be longer than 100 characters in length");
+                });
             });
         }
 
