@@ -15,6 +15,7 @@ class VMResetPassword {
 
     [DataType(DataType.Password)]
     [Required(ErrorMessage = "You must confirm your password")]
+    [Compare(nameof(Password), ErrorMessage = "The passwords do not match")]
     [MinLength(8, ErrorMessage = "The password must be a minimum of 8 characters in length")]
     public string ConfirmPassword { get; set; }
 }
