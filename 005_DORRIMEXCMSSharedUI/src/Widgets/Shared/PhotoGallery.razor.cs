@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
+using System.Linq;
 
 namespace DORRIMEX.CMS.Shared.UI.Widgets.Shared;
 
@@ -118,9 +119,9 @@ public class _PhotoGallery : ComponentBase
 
     private async Task OnClick(PhotoGallery.PhotoDTO photo)
     {
-        var index = Widget.Photos.IndexOf(photo);
-        // Uses the module imported after the first render. The index is the photo's position in
-        // Widget.Photos.
+        var index = Widget.Photos.Where(p => !string.IsNullOrEmpty(p.Url)).ToList().IndexOf(photo);
+        // Uses the module imported after the first render. The index is the photo's position
+        // among the photos that have a Url, matching the lightbox entries.
         await _jsModule.InvokeVoidAsync("open", index);
     }
 
