@@ -339,7 +339,7 @@ public class TrackEntryTests : ProgramContext
         Open("/selredor/check-in?id=" + AliceSelreDorSlot);
         var checkIn = Render<SelreDor._CheckIn>();
         checkIn.WaitForElement("#txtPhone");
-        foreach (var (id, value) in new[] { ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
+        foreach (var (id, value) in new[] { ("#txtEmail", "alice.walker@example.com"), ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
             Act(checkIn, () => checkIn.Find(id).Change(value));
         Act(checkIn, () => checkIn.Find("a.button.large").Click());
         checkIn.WaitForAssertion(() => Assert.Contains("Please indicate whether you have a race licence or not",

@@ -27,6 +27,7 @@ public class _CheckIn : ComponentBase
 
     private Guid? _orderItemId;
     private CheckInParticipantDTO? _participant;
+    private string? _inviteEmail;
     private EditContext? _editContext;
     private FluentValidationValidator? _fluentValidationValidator;
 
@@ -45,7 +46,7 @@ public class _CheckIn : ComponentBase
             // participant for it.
             builder.AddMarkupContent(3, "<section><h2>Please check the link you was supplied. Unable to load information.</h2></section>");
         }
-        else if (_participant.Email != _participant.LoggedInEmail)
+        else if (_inviteEmail != _participant.LoggedInEmail)
         {
             RenderWrongAccount(builder, 4);
         }
@@ -453,6 +454,7 @@ public class _CheckIn : ComponentBase
                 // The edit context is only created for a loaded participant. The form branch above
                 // also requires it, so a null participant never reaches RenderForm.
                 _editContext = new EditContext(_participant);
+                _inviteEmail = _participant.Email;
             }
         }
 
