@@ -63,7 +63,7 @@ public class _EventInfo : ComponentBase, IDisposable
 
         builder.OpenComponent<_Breadcrumbs>(11);
         builder.AddComponentParameter(12, "PageUrl", PageUrl);
-        builder.AddComponentParameter(13, "Overrides", _eventInfo.Breadcrumbs);
+        builder.AddComponentParameter(13, "Overrides", _eventInfo?.Breadcrumbs);
         builder.CloseComponent();
 
         // The title block appears when either name part is present. The date, venue and noise
@@ -73,19 +73,22 @@ public class _EventInfo : ComponentBase, IDisposable
             RenderPageTitle(builder);
         }
 
-        builder.OpenElement(52, "div");
-        builder.AddAttribute(53, "class", "grid-container");
-        builder.OpenElement(54, "div");
-        builder.AddAttribute(55, "class", "grid-x grid-margin-x");
+        if (_eventInfo is not null)
+        {
+            builder.OpenElement(52, "div");
+            builder.AddAttribute(53, "class", "grid-container");
+            builder.OpenElement(54, "div");
+            builder.AddAttribute(55, "class", "grid-x grid-margin-x");
 
-        RenderMainColumn(builder);
-        RenderSideColumn(builder);
+            RenderMainColumn(builder);
+            RenderSideColumn(builder);
 
-        builder.CloseElement();
-        builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+        }
 
         // The gallery renders only when it has at least one photo.
-        if (_eventInfo.Gallery?.Photos?.Count > 0)
+        if (_eventInfo?.Gallery?.Photos?.Count > 0)
         {
             builder.OpenComponent<_PhotoGallery>(156);
             builder.AddComponentParameter(157, "Widget", _eventInfo.Gallery);
@@ -179,8 +182,8 @@ public class _EventInfo : ComponentBase, IDisposable
             builder.AddMarkupContent(37, ":\r\n");
             // Static is rendered before drive-by. Each call gets its own block of three sequence
             // numbers.
-            RenderNoiseLimit(builder, 38, _eventInfo.NoiseLimitStatic);
-            RenderNoiseLimit(builder, 41, _eventInfo.NoiseLimitDriveBy);
+            RenderNoiseLimit(builder, 38, _eventInfo.NoiseLimitStatic, "static");
+            RenderNoiseLimit(builder, 41, _eventInfo.NoiseLimitDriveBy, "drive-by");
             builder.CloseElement();
             builder.CloseElement();
         }
@@ -208,7 +211,7 @@ public class _EventInfo : ComponentBase, IDisposable
         builder.CloseElement();
     }
 
-    private static void RenderNoiseLimit(RenderTreeBuilder builder, int sequence, decimal? limit)
+    private static void RenderNoiseLimit(RenderTreeBuilder builder, int sequence, decimal? limit, string label)
     {
         // A null limit never equals -1, so a missing value drops through to the HasValue check and
         // renders nothing.
@@ -222,7 +225,7 @@ public class _EventInfo : ComponentBase, IDisposable
             // three sequence numbers: 38–40 and 41–43. The next hard-coded number after these
             // calls must stay above that range.
             builder.AddContent(sequence + 1, limit);
-            builder.AddMarkupContent(sequence + 2, " dB(A) static\r\n");
+            builder.AddMarkupContent(sequence + 2, " dB(A) " + label + "\r\n");
         }
     }
 
@@ -557,7 +560,7 @@ public class _EventInfo : ComponentBase, IDisposable
     {
         // Does nothing until OnParametersSetAsync has flagged the widget. Basket updates that
         // arrive earlier do not trigger a fetch.
-        if (!_eventInfo.RefreshedPrices)
+        if (_eventInfo is null || !_eventInfo.RefreshedPrices)
         {
             return;
         }
