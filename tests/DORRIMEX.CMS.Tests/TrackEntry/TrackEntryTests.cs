@@ -230,7 +230,7 @@ public class TrackEntryTests : ProgramContext
         // Both address lookups have taken the visitor's country (and handed their address to the form).
         checkIn.WaitForAssertion(() => Assert.Equal(2, checkIn.FindAll(".country-select").Count(c => c.TextContent.Contains("United Kingdom"))));
         // The lookups render again on their own (a search timer), so each field is found and changed on the renderer.
-        foreach (var (id, value) in new[] { ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
+        foreach (var (id, value) in new[] { ("#txtEmail", "alice.walker@example.com"), ("#txtPhone", "07700 900123"), ("#txtDob", "1988-03-04"), ("#txtNOKName", "Peter"), ("#txtNOKLastName", "Walker"), ("#txtNOKPhone", "07700 900456"), ("#txtNOKRel", "Father") })
             Act(checkIn, () => checkIn.Find(id).Change(value));
         for (var n = 0; n < 2; n++)
         {

@@ -12,6 +12,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.CheckIn {
         bool _checkingin = false;
         Guid? _orderItemId;
         CheckInParticipantDTO _participant;
+        string _inviteEmail;
         EditContext _editContext;
         FluentValidationValidator _fluentValidationValidator;
         bool _loading = true;
@@ -39,6 +40,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.CheckIn {
                 _participant = await this.TrackEntryService.GetCheckInParticipant(idResult);
                 if (_participant is not null) {
                     _editContext = new EditContext(_participant);
+                    _inviteEmail = _participant.Email;
                 }
             }
             _loading = false;
