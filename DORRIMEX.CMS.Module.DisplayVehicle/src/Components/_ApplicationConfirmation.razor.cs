@@ -82,10 +82,6 @@ public class _ApplicationConfirmation : ComponentBase
         {
             foreach (var product in vehicleApplication.AssignedEventProducts)
             {
-                // Each assigned product is cast to ProductVariantDTO; an item of another runtime
-                // type throws InvalidCastException and breaks the render.
-                var variant = (ProductVariantDTO)product;
-
                 builder.OpenElement(35, "div");
                 builder.AddAttribute(36, "class", "item-header");
                 builder.OpenElement(37, "div");
@@ -94,7 +90,7 @@ public class _ApplicationConfirmation : ComponentBase
                 builder.AddAttribute(40, "class", "cell auto");
                 builder.OpenElement(41, "span");
                 builder.AddAttribute(42, "class", "product-name");
-                builder.AddContent(43, variant.Name);
+                builder.AddContent(43, product.Name);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
@@ -106,16 +102,16 @@ public class _ApplicationConfirmation : ComponentBase
                 builder.AddContent(47, "Vehicle - ");
                 builder.AddContent(48, vehicleApplication.VehicleRegistration);
                 builder.CloseElement();
-                if (variant.AdditionalInfo != null)
+                if (product.AdditionalInfo != null)
                 {
                     builder.OpenElement(49, "p");
                     // AdditionalInfo is emitted as raw HTML without encoding, so it must already
                     // be markup fit to display.
-                    builder.AddContent(50, (MarkupString)variant.AdditionalInfo);
+                    builder.AddContent(50, (MarkupString)product.AdditionalInfo);
                     builder.CloseElement();
                 }
                 builder.OpenComponent<_VariantPrice>(51);
-                builder.AddComponentParameter(52, "Variant", variant);
+                builder.AddComponentParameter(52, "Variant", product);
                 // A null Group passes a null discount to the price component.
                 builder.AddComponentParameter(53, "DiscountPercent", Group?.DiscountPercent);
                 builder.CloseComponent();

@@ -524,11 +524,11 @@ public class _ClubGroupAdmin : ComponentBase
         _loadingApplications = false;
     }
 
-    private async Task OnClickCopy(string filePath)
+    private async Task OnClickCopy(string text)
     {
         // The script returns a message rather than a flag. Only the exact text "Copied to
         // clipboard" counts as success, and any other text is shown as an error toast.
-        string result = await JSRuntime.InvokeAsync<string>("clipboardCopy.copyText", filePath);
+        string result = await JSRuntime.InvokeAsync<string>("clipboardCopy.copyText", text);
 
         var toastLevel = ToastLevel.success;
         if (result != "Copied to clipboard")

@@ -154,10 +154,10 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             if (_applying) return;
             _applying = true;
 
-            foreach(DisplayVehicleDTO q in Vehicles)
+            foreach(DisplayVehicleDTO vehicle in Vehicles)
             {
                 // Removes only Saved entries; entries with any other status stay on the vehicle.
-                q.AssignedEventProducts.RemoveAll(ep => ep.Status == eEntryStatus.Saved);
+                vehicle.AssignedEventProducts.RemoveAll(ep => ep.Status == eEntryStatus.Saved);
             }
             _applying=false;
 

@@ -69,32 +69,32 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             builder.AddAttribute(16, "class", "body");
             builder.OpenElement(17, "div");
             builder.AddAttribute(18, "class", "display-car-questions");
-            foreach (var answer in _QAs)
+            foreach (var qa in _QAs)
             {
                 builder.OpenElement(19, "div");
                 builder.AddAttribute(20, "class", "question");
-                builder.AddContent(21, answer.Q.Text);
+                builder.AddContent(21, qa.Q.Text);
                 builder.CloseElement();
                 builder.AddMarkupContent(22, " ");
                 builder.OpenElement(23, "div");
                 // Only Text and YesNo questions get an input. Any other type renders an empty
                 // answer cell, which keeps Save disabled.
-                builder.AddAttribute(24, "class", "answer " + (answer.Q.Type == eQuestionType.Text ? "text-left" : "text-center"));
-                if (answer.Q.Type == eQuestionType.Text)
+                builder.AddAttribute(24, "class", "answer " + (qa.Q.Type == eQuestionType.Text ? "text-left" : "text-center"));
+                if (qa.Q.Type == eQuestionType.Text)
                 {
                     builder.OpenComponent<InputText>(25);
-                    builder.AddComponentParameter(26, "Value", answer.A.Text);
+                    builder.AddComponentParameter(26, "Value", qa.A.Text);
                     // The tuple holds a reference to the AnswerDTO, so setting Text here updates
                     // the entry in _QAs.
-                    builder.AddComponentParameter(27, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { answer.A.Text = value; }));
-                    builder.AddComponentParameter(28, "ValueExpression", (Expression<Func<string>>)(() => answer.A.Text));
+                    builder.AddComponentParameter(27, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { qa.A.Text = value; }));
+                    builder.AddComponentParameter(28, "ValueExpression", (Expression<Func<string>>)(() => qa.A.Text));
                     builder.CloseComponent();
                 }
-                else if (answer.Q.Type == eQuestionType.YesNo)
+                else if (qa.Q.Type == eQuestionType.YesNo)
                 {
                     builder.OpenComponent<_YesNoSelector>(29);
-                    builder.AddComponentParameter(30, "Value", answer.A.Text);
-                    builder.AddComponentParameter(31, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { answer.A.Text = value; }));
+                    builder.AddComponentParameter(30, "Value", qa.A.Text);
+                    builder.AddComponentParameter(31, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { qa.A.Text = value; }));
                     builder.CloseComponent();
                 }
                 builder.CloseElement();

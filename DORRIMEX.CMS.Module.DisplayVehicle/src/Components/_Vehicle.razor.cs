@@ -395,13 +395,13 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
         /// </summary>
         private string ProductCssStatus(ProductVariantDTO product)
         {
-            var status = DisplayCar.AssignedEventProducts.FirstOrDefault(ep => ep.ItemId == product.ItemId);
-            if (status == null)
+            var entry = DisplayCar.AssignedEventProducts.FirstOrDefault(ep => ep.ItemId == product.ItemId);
+            if (entry == null)
             {
                 return string.Empty;
             }
 
-            if (status.Status == eEntryStatus.InProgress)
+            if (entry.Status == eEntryStatus.InProgress)
             {
                 return "in-progress";
             }
@@ -423,8 +423,8 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
                 return;
             }
 
-            var status = DisplayCar.AssignedEventProducts.FirstOrDefault(ep => ep.ItemId == product.ItemId);
-            if (status == null)
+            var entry = DisplayCar.AssignedEventProducts.FirstOrDefault(ep => ep.ItemId == product.ItemId);
+            if (entry == null)
             {
                 // The upload check looks at ImageUrl, while the picture above uses ThumbnailUrl,
                 // so the two can disagree.
@@ -461,9 +461,9 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
                     ToastService.ShowToast("Package added to your application list.", ToastLevel.Information);
                 }
             }
-            else if (status.Status == eEntryStatus.InProgress)
+            else if (entry.Status == eEntryStatus.InProgress)
             {
-                DisplayCar.AssignedEventProducts.Remove(status);
+                DisplayCar.AssignedEventProducts.Remove(entry);
             }
 
             // The parent is also notified after the image warning, where nothing changed.
@@ -495,8 +495,7 @@ namespace DORRIMEX.CMS.Module.DisplayVehicle.Components
             };
 
             // The result must not be null, because its AdmissionTicket is read straight away.
-            var response = await DisplayCarService.CheckForSpecialOffers(Widget.EventId, eventProduct.ItemId, DisplayCar.Id.Value);
-            _specialOffer = response;
+            _specialOffer = await DisplayCarService.CheckForSpecialOffers(Widget.EventId, eventProduct.ItemId, DisplayCar.Id.Value);
             // With a ticket offered, nothing is added here. The modal opens on render, and
             // OnClickAddSpeicalOffer or OnCloseSpecialOffer sends _currentApplication later.
             if (_specialOffer.AdmissionTicket == null)
