@@ -58,8 +58,8 @@ public partial class App
             Factory.Create("", "");
         }
 
-        var n = new Uri(NavManager.Uri);
-        var authority = n.GetLeftPart(UriPartial.Authority); 
+        var uri = new Uri(NavManager.Uri);
+        var authority = uri.GetLeftPart(UriPartial.Authority); 
 
         var catalog = await CatalogService.GetCatalog(authority);
         WebsiteService.WebPage = new WebPage() { Catalog = catalog };
@@ -145,10 +145,10 @@ public partial class App
                 var section = fragment.Substring(1);
                 // Cuts a text fragment directive, e.g. "#intro:~:text=x" scrolls to "intro"; at
                 // index 0 nothing is cut.
-                var fullUrlHash = section.IndexOf(":~:", StringComparison.Ordinal);
-                if (fullUrlHash > 0)
+                var directiveIndex = section.IndexOf(":~:", StringComparison.Ordinal);
+                if (directiveIndex > 0)
                 {
-                    section = section.Substring(0, fullUrlHash);
+                    section = section.Substring(0, directiveIndex);
                 }
 
                 if (string.IsNullOrEmpty(section) == false)
@@ -180,8 +180,8 @@ public partial class App
             return;
         }
 
-        var p = await CatalogService.GetPage(domain, url);
-        if (p.Response == HttpStatusCode.NotFound)
+        var pageLoad = await CatalogService.GetPage(domain, url);
+        if (pageLoad.Response == HttpStatusCode.NotFound)
         {
             // On not found, tries each wildcard route contained in the full location, then the
             // not-found page when none answers OK.
@@ -189,22 +189,22 @@ public partial class App
             {
                 if (location.Contains(route))
                 {
-                    p = await CatalogService.GetPage(domain, route);
-                    if (p.Response == HttpStatusCode.OK)
+                    pageLoad = await CatalogService.GetPage(domain, route);
+                    if (pageLoad.Response == HttpStatusCode.OK)
                     {
                         break;
                     }
                 }
             }
 
-            if (p.Response != HttpStatusCode.OK)
+            if (pageLoad.Response != HttpStatusCode.OK)
             {
-                p = await CatalogService.Get404Page(domain);
+                pageLoad = await CatalogService.Get404Page(domain);
             }
         }
 
 
-        WebsiteService.WebPage.Page = p?.Page;
+        WebsiteService.WebPage.Page = pageLoad?.Page;
         
         WebsiteService.WebPage.FullUrl = location;
         WebsiteService.WebPage.Domain = domain;

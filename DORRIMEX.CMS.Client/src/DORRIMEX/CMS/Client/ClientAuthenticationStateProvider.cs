@@ -53,8 +53,7 @@ namespace DORRIMEX.CMS.Client
         /// </summary>
         public void NotifyAuthenticationChange(AuthenticationState authState)
         {
-            var authState2 = Task.FromResult(authState);
-            NotifyAuthenticationStateChanged(authState2);
+            NotifyAuthenticationStateChanged(Task.FromResult(authState));
         }
     }
 }

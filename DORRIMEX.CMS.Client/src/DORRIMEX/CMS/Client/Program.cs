@@ -50,8 +50,7 @@ namespace DORRIMEX.CMS.Client
             // setting; a missing setting makes the Uri constructor throw on first resolve.
             services.AddScoped(sp =>
             {
-                HttpClient _client = new HttpClient() { BaseAddress = new Uri(configuration["HostUrl"]) };
-                return _client;
+                return new HttpClient() { BaseAddress = new Uri(configuration["HostUrl"]) };
             });
 
             services.AddScoped<IMenuService, ClientMenuService>();

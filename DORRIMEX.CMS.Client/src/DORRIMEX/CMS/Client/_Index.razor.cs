@@ -15,7 +15,7 @@ namespace DORRIMEX.CMS.Client
         public string PageUrl { get; set; }
         
         [Inject] private IWebsiteService WebsiteService { get; set; } = default!;
-        [Inject] private ILogger<Index> Logger { get; set; } = default!;
+        [Inject] private ILogger<_Index> Logger { get; set; } = default!;
 		[Inject] private NavigationManager NavManager { get; set; } = default!;
 
         #endregion
@@ -30,12 +30,12 @@ namespace DORRIMEX.CMS.Client
             {
                 // The template name is read again here, after the emptiness check above.
                 var template = WebsiteService?.WebPage.Page.Template;
-                var t = WebsiteService.GetPageType(template);
-                if (t != null)
+                var pageType = WebsiteService.GetPageType(template);
+                if (pageType != null)
                 {
                     // Sequence numbers are fixed so the diff keeps component and attribute
                     // identity across renders.
-                    builder.OpenComponent(0, t);
+                    builder.OpenComponent(0, pageType);
                     builder.AddAttribute(1, "PageUrl", PageUrl);
                     builder.CloseComponent();
                 }

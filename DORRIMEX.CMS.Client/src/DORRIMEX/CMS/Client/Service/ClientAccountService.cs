@@ -39,13 +39,13 @@ namespace DORRIMEX.CMS.Client.Service
         /// </summary>
         private ClaimsPrincipal anonymousState = new();
 
-        public ClientAccountService(HttpClient httpService, IJSRuntime jSRuntime, IConfiguration configuration,
+        public ClientAccountService(HttpClient httpClient, IJSRuntime jSRuntime, IConfiguration configuration,
             AuthenticationStateProvider authenticationStateProvider, IServiceProvider serviceProvider,
             ILogger<ClientAccountService> logger, IWebsiteService websiteService)
         {
             _jsRuntime = jSRuntime;
             _configuration = configuration;
-            _httpClient = httpService;
+            _httpClient = httpClient;
             _authenticationStateProvider = authenticationStateProvider;
             _serviceProvider = serviceProvider;
             _logger = logger;

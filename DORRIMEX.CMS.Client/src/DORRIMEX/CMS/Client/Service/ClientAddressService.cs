@@ -18,9 +18,9 @@ namespace DORRIMEX.CMS.Client.Service
         private readonly ILogger<ClientAddressService> _logger;
         private readonly HttpClient _httpClient;
 
-        public ClientAddressService(HttpClient httpService, ILogger<ClientAddressService> logger)
+        public ClientAddressService(HttpClient httpClient, ILogger<ClientAddressService> logger)
         {
-            _httpClient = httpService;
+            _httpClient = httpClient;
             _logger = logger;
         }
 

@@ -17,9 +17,9 @@ namespace DORRIMEX.CMS.Client.Service
         private readonly ILogger<ClientEDocumentService> _logger;
         private readonly HttpClient _httpClient;
 
-        public ClientEDocumentService(HttpClient httpService, ILogger<ClientEDocumentService> logger)
+        public ClientEDocumentService(HttpClient httpClient, ILogger<ClientEDocumentService> logger)
         {
-            _httpClient = httpService;
+            _httpClient = httpClient;
             _logger = logger;
         }
 

@@ -16,11 +16,11 @@ namespace DORRIMEX.CMS.Client.Services
         private ILogger<ClientHttpService> _logger;
         private readonly IConfiguration _configuration;
 
-        public ClientHttpService(IAccountService authenticationService,
+        public ClientHttpService(IAccountService accountService,
                                  HttpClient httpClient,
                                  ILogger<ClientHttpService> logger, IConfiguration configuration)
         {
-            _accountService = authenticationService;
+            _accountService = accountService;
             _httpClient = httpClient;
             _logger = logger;
             _configuration = configuration;

@@ -62,12 +62,12 @@ namespace DORRIMEX.CMS.Client.Services
             url += $"&Key={HttpUtility.UrlEncode(API_KEY)}";
             url += $"&Id={HttpUtility.UrlEncode(id)}";
 
-            var address = await _httpClient.GetFromJsonAsync<VMRetrieveResponse>(url);
-            if(address?.Items?.Count > 0)
+            var response = await _httpClient.GetFromJsonAsync<VMRetrieveResponse>(url);
+            if(response?.Items?.Count > 0)
             {
                 // Only the first item is mapped, and Line3 to Line5 are not copied into the
                 // address.
-                var item = address.Items.First();
+                var item = response.Items.First();
                 return new AddressDTO()
                 {
                     CompanyName = item.Company,
