@@ -9,9 +9,9 @@ public static class ConstructableEnumExtension
     /// Returns default when the attribute or its type is missing, or when the type is abstract. The
     /// type needs a public parameterless constructor.
     /// </summary>
-    public static B Construct<T, B>(this T ofAnimal)
+    public static B Construct<T, B>(this T enumValue)
     {
-        var type = GetType(ofAnimal);
+        var type = GetType(enumValue);
 
         if (type != null && !type.IsAbstract)
         {
@@ -20,9 +20,9 @@ public static class ConstructableEnumExtension
         return default!;
     }
 
-    private static Type? GetType<T>(T animal)
+    private static Type? GetType<T>(T enumValue)
     {
-        var memInfo = ForValue(animal);
+        var memInfo = ForValue(enumValue);
         var attribute = Attribute.GetCustomAttribute(memInfo, typeof(ConstructableEnumAttribute)) as ConstructableEnumAttribute;
         if (attribute != null)
         {
@@ -31,10 +31,10 @@ public static class ConstructableEnumExtension
         return null;
     }
 
-    private static MemberInfo ForValue<T>(T animal)
+    private static MemberInfo ForValue<T>(T enumValue)
     {
         // Looks up the enum field by name, so a value with no named member throws here.
-        return typeof(T).GetField(Enum.GetName(typeof(T), animal!)!)!;
+        return typeof(T).GetField(Enum.GetName(typeof(T), enumValue!)!)!;
     }
 }
 

@@ -32,11 +32,11 @@ namespace DORRIMEX.CMS.Common.Widgets
             using (var jsonDoc = JsonDocument.ParseValue(ref reader))
             {
                 var rootElement = jsonDoc.RootElement;
-                foreach(var field in rootElement.EnumerateArray()) 
+                foreach(var element in rootElement.EnumerateArray()) 
                 {
                     // An element with no discriminator makes the whole list read as null, not just
                     // that element.
-                    if (!field.TryGetProperty("typeDiscriminator", out var typeDiscriminatorProperty))
+                    if (!element.TryGetProperty("typeDiscriminator", out var typeDiscriminatorProperty))
                     {
                         return null;
                     }
@@ -52,7 +52,7 @@ namespace DORRIMEX.CMS.Common.Widgets
                         // calling assembly and core library, so widget types must be found from
                         // here.
                         var type = Type.GetType(typeDiscriminator);
-                        var rawText = field.GetRawText();
+                        var rawText = element.GetRawText();
                         if (type == null)
                         {
                             // An unknown type name stops the read instead of dropping the widget.
@@ -75,11 +75,11 @@ namespace DORRIMEX.CMS.Common.Widgets
         {
             writer.WriteStartArray();
 
-            foreach (var field in value)
+            foreach (var widget in value)
             {
                 // Serializing with the runtime type writes subclass properties, including
                 // TypeDiscriminator, which is needed to read the list back.
-                JsonSerializer.Serialize(writer, field, field.GetType(), options);
+                JsonSerializer.Serialize(writer, widget, widget.GetType(), options);
             }
 
             writer.WriteEndArray();

@@ -54,6 +54,6 @@ namespace DORRIMEX.CMS.Common.DTOs.Basket
         /// </summary>
         public decimal? OrigSubTotal => (this.QuantityRequired > 0 && this.OrigUnitPriceIncVat != null)
             ? this.QuantityRequired * this.OrigUnitPriceIncVat
-            : (decimal?)null;
+            : null;
     }
 }

@@ -128,7 +128,7 @@ namespace DORRIMEX.CMS.Common.Widgets.CALRENO
                 get
                 {
 
-                    int white = -1;
+                    int unsilenced = -1;
                     int black = 118;
                     int red = 108;
                     int amber = 105;
@@ -137,7 +137,7 @@ namespace DORRIMEX.CMS.Common.Widgets.CALRENO
 
 
                     // A stored -1 gives Black, not White.
-                    if (NoiseLimitStatic == white)
+                    if (NoiseLimitStatic == unsilenced)
                         return "Black";
 
 
