@@ -209,12 +209,12 @@ namespace DORRIMEX.CMS.Module.Shop.Components
                 if (_mapChanged)
                 {
                     _mapChanged = false;
-                    int errGlobal = await _jsModule.InvokeAsync<int>("initMap");
+                    int initMapResult = await _jsModule.InvokeAsync<int>("initMap");
                     // Only negative codes count as failures. The code is shown to the customer and
                     // hides the map in favour of the Retry button.
-                    if (errGlobal < 0)
+                    if (initMapResult < 0)
                     {
-                        _errorLoadingMap = errGlobal;
+                        _errorLoadingMap = initMapResult;
                         await InvokeAsync(StateHasChanged);
                     }
                 }
@@ -413,11 +413,11 @@ namespace DORRIMEX.CMS.Module.Shop.Components
         /// </summary>
         private async Task<bool> CanSpotBeSelected(Guid spotToBeSelected)
         {
-            var spotEmpty = await CheckForEmptySpots();
-            if (spotEmpty != null && spotEmpty.Id != spotToBeSelected)
+            var singleGap = await FindFirstSingleGap();
+            if (singleGap != null && singleGap.Id != spotToBeSelected)
             {
-                await _jsModule.InvokeVoidAsync("addSeatClass", spotEmpty.Id, "invalid");
-                ToastService.ShowToast($"You cannot reserve this {_pickYourSpot.SpotName} as there is a single empty place that needs to be selected first {spotEmpty.Ref}", Common.Enumerations.ToastLevel.Warning);
+                await _jsModule.InvokeVoidAsync("addSeatClass", singleGap.Id, "invalid");
+                ToastService.ShowToast($"You cannot reserve this {_pickYourSpot.SpotName} as there is a single empty place that needs to be selected first {singleGap.Ref}", Common.Enumerations.ToastLevel.Warning);
                 return false;
             }
 
@@ -440,7 +440,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components
             return true;
         }
 
-        private async Task<SpotDTO?> CheckForEmptySpots()
+        private async Task<SpotDTO?> FindFirstSingleGap()
         {
             return await _jsModule.InvokeAsync<SpotDTO?>("findFirstSingleGap");
         }

@@ -160,9 +160,9 @@ public class _2024 : LayoutComponentBase, IDisposable
     [JSInvokable]
     public async Task IsIntersecting(bool isIntersecting)
     {
-        var oldundernav = _headerIsStuck;
+        var wasHeaderStuck = _headerIsStuck;
         _headerIsStuck = !isIntersecting;
-        if (oldundernav != _headerIsStuck)
+        if (wasHeaderStuck != _headerIsStuck)
             await InvokeAsync(StateHasChanged);
     }
 

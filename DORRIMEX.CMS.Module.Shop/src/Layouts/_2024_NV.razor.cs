@@ -165,9 +165,9 @@ public class _2024_NV : LayoutComponentBase, IDisposable
     [JSInvokable]
     public async Task IsIntersecting(bool isIntersecting)
     {
-        var oldundernav = _headerIsStuck;
+        var wasHeaderStuck = _headerIsStuck;
         _headerIsStuck = !isIntersecting;
-        if (oldundernav != _headerIsStuck)
+        if (wasHeaderStuck != _headerIsStuck)
             await InvokeAsync(StateHasChanged);
     }
 

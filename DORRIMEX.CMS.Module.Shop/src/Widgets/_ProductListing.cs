@@ -18,7 +18,7 @@ public class _ProductListing : ProductListingBase
             __builder.AddAttribute(2, "class", "standard-product-view");
             foreach (var product in Widget.BaseProducts)
             {
-                __builder.AddContent(3, RenderProduct((global::DORRIMEX.CMS.Common.DTOs.Product.ProductInfoDTO)product));
+                __builder.AddContent(3, RenderProduct(product));
             }
             __builder.CloseElement();
         }

@@ -283,12 +283,10 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 				return;
 			}
 
-			PaymentRequestResponseDTO result = await PaymentService.GeneratePaymentRequest(CheckoutInfo.OrderId, new PaymentRequestDTO {
+			_paymentRequest = await PaymentService.GeneratePaymentRequest(CheckoutInfo.OrderId, new PaymentRequestDTO {
 				CardHolderName = _cardholderName,
 				SessionHRef = sessionHref,
 			});
-
-			_paymentRequest = result;
 
 			// On error the request is dropped, so neither 3-D Secure child renders.
 			if (!string.IsNullOrEmpty(_paymentRequest.Error))

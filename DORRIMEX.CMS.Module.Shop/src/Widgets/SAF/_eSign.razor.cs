@@ -57,9 +57,8 @@ public partial class _eSign : ComponentBase
     {
         if (firstRender && !_jsInitialsed)
         {
-            var module = await JsRuntime.InvokeAsync<IJSObjectReference>("import",
+            _jsModule = await JsRuntime.InvokeAsync<IJSObjectReference>("import",
                 "./_content/DORRIMEX.CMS.Module.Shop/Widgets/SAF/_eSign.razor.js?v=1");
-            _jsModule = module;
             await _jsModule.InvokeVoidAsync("init");
             _jsInitialsed = true;
             if (_saf?.HasImage == true)
@@ -71,8 +70,7 @@ public partial class _eSign : ComponentBase
 
     public async Task OnClickSign()
     {
-        var image = await _jsModule.InvokeAsync<string>("getSignature");
-        _image = image;
+        _image = await _jsModule.InvokeAsync<string>("getSignature");
         if (string.IsNullOrEmpty(_image))
         {
             ToastService.ShowToast("Please sign in the box provided.", Common.Enumerations.ToastLevel.Error);
