@@ -446,9 +446,9 @@ public class _Login : ComponentBase
 
         // The full current URI, not only the host, is passed to the service as the base for the
         // reset link.
-        var host = NavigationManager.Uri;
+        var currentUri = NavigationManager.Uri;
 
-        var success = await AccountService.RequestPasswordReset(forgotPassword.EmailAddress, host);
+        var success = await AccountService.RequestPasswordReset(forgotPassword.EmailAddress, currentUri);
 
         if (success)
         {

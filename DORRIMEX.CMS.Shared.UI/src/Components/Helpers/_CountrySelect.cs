@@ -139,11 +139,11 @@ public class _CountrySelect : ComponentBase
         if (Country == null)
         {
             var region = new System.Globalization.RegionInfo(System.Globalization.CultureInfo.CurrentCulture.LCID);
-            var country = region.ThreeLetterISORegionName;
+            var regionIso3 = region.ThreeLetterISORegionName;
 
             // The culture's region must be in the list, because First throws when no country
             // matches.
-            Country = _countries?.First(c => c.ISO3 == country);
+            Country = _countries?.First(c => c.ISO3 == regionIso3);
         }
             
 

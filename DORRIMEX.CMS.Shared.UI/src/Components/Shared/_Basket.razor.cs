@@ -296,10 +296,9 @@ public class _Basket : ComponentBase, IDisposable
         // the countdown is cleared and the timer stopped.
         if (basket?.Expiry != null && basket?.TotalItems > 0)
         {
-            var expiry = basket.Expiry;
             // Each update recomputes the remaining time from the current UTC clock. This corrects
             // any drift from the per-second decrements.
-            _timeTillExpire = expiry - DateTime.UtcNow;
+            _timeTillExpire = basket.Expiry - DateTime.UtcNow;
 
             // A running timer is left alone, so repeated updates do not restart its one-second
             // phase.

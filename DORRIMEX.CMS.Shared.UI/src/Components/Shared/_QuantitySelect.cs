@@ -81,13 +81,13 @@ public class _QuantitySelect : ComponentBase
         }
         set
         {
-            int temp;
-            if (!int.TryParse(value, out temp)) return;
+            int requestedQuantity;
+            if (!int.TryParse(value, out requestedQuantity)) return;
 
             // A BuyByNumberOfTest entry overrides the Minimum parameter whenever its value parses
             // as an integer.
-            var minAmount = Variant?.AdditionalInfoEx?.FirstOrDefault(a => a.Type == eAdditionalInfoType.BuyByNumberOfTest); //Need to be added manually for now to override products minimum useage amount
-            if (minAmount != null && int.TryParse(minAmount.Value, out var addInfoMinAmount))
+            var buyByNumberOfTestInfo = Variant?.AdditionalInfoEx?.FirstOrDefault(a => a.Type == eAdditionalInfoType.BuyByNumberOfTest); //Need to be added manually for now to override products minimum useage amount
+            if (buyByNumberOfTestInfo != null && int.TryParse(buyByNumberOfTestInfo.Value, out var addInfoMinAmount))
             {
                 //if typed variant is a sub item; min amount will be the result of quantity required * add info min amount
                 if (Variant is BasketItemDTO basketItem)
@@ -109,13 +109,13 @@ public class _QuantitySelect : ComponentBase
 
             // A missing stock or purchase limit counts as 99, and an unchanged value is ignored so
             // no duplicate notification fires.
-            if (temp != Variant.QuantityRequired
-                && temp >= Minimum
-                && temp <= (Variant.RemainingStock ?? 99)
-                && temp <= (Variant.MaxPurchaseAmount ?? 99)
+            if (requestedQuantity != Variant.QuantityRequired
+                && requestedQuantity >= Minimum
+                && requestedQuantity <= (Variant.RemainingStock ?? 99)
+                && requestedQuantity <= (Variant.MaxPurchaseAmount ?? 99)
             )
             {
-                Variant.QuantityRequired = temp;
+                Variant.QuantityRequired = requestedQuantity;
 
                 // Only do this if in a mini basket. Not on the product pages
                 if (Variant.Skus?.Count > 0)

@@ -61,7 +61,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             // P0 formatting multiplies by 100, while VatPercent is divided by this before
             // formatting. A stored rate of 20 becomes 0.2, which prints as "20 %" in the current
             // culture's percent pattern.
-            int adr = 100;
+            int percentDivisor = 100;
             // Outside the browser runtime, such as server prerendering, only the loading component
             // is emitted. The receipt content is therefore rendered only when the component runs
             // as WebAssembly.
@@ -111,7 +111,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             __builder.CloseElement();
             __builder.AddMarkupContent(22, "\r\n                            ");
             __builder.OpenElement(23, "div");
-            __builder.AddContent(24, (object)receipt.OrderRef);
+            __builder.AddContent(24, receipt.OrderRef);
             __builder.CloseElement();
             __builder.AddMarkupContent(25, "\r\n                            ");
             __builder.OpenElement(26, "div");
@@ -172,10 +172,10 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             {
                 // The same sequence numbers are reused for each iteration, which is the normal
                 // Blazor pattern for loops.
-                foreach (var a in receipt.BusinessAddress.Split(",", StringSplitOptions.RemoveEmptyEntries))
+                foreach (var addressPart in receipt.BusinessAddress.Split(",", StringSplitOptions.RemoveEmptyEntries))
                 {
                     __builder.OpenElement(62, "p");
-                    __builder.AddContent(63, a);
+                    __builder.AddContent(63, addressPart);
                     __builder.CloseElement();
                 }
             }
@@ -242,40 +242,40 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             // Each group prints a heading row (name, plus " - venue" when the venue is set)
             // followed by its lines. The product-table styling must lay out five cells per line so
             // that they align under the five headers.
-            foreach (var a in receipt.LineGroups)
+            foreach (var lineGroup in receipt.LineGroups)
             {
                 __builder.OpenElement(101, "p");
                 __builder.AddAttribute(102, "class", "group-name");
-                __builder.AddContent(103, a.Name);
+                __builder.AddContent(103, lineGroup.Name);
                 __builder.AddContent(104, " ");
-                __builder.AddContent(105, string.IsNullOrEmpty(a.VenueFullName) ? "" : " - " + a.VenueFullName);
+                __builder.AddContent(105, string.IsNullOrEmpty(lineGroup.VenueFullName) ? "" : " - " + lineGroup.VenueFullName);
                 __builder.CloseElement();
-                foreach (var l in a.Lines)
+                foreach (var line in lineGroup.Lines)
                 {
                     __builder.OpenElement(106, "p");
-                    __builder.AddContent(107, l.Name);
+                    __builder.AddContent(107, line.Name);
                     __builder.CloseElement();
                     __builder.AddMarkupContent(108, "\r\n                            ");
                     __builder.OpenElement(109, "p");
-                    __builder.AddContent(110, l.Quantity.ToString());
+                    __builder.AddContent(110, line.Quantity.ToString());
                     __builder.CloseElement();
                     __builder.AddMarkupContent(111, "\r\n                            ");
                     __builder.OpenElement(112, "p");
                     // A null VatPercent makes the whole expression null, which renders as an empty
                     // cell.
-                    __builder.AddContent(113, (l.VatPercent / adr)?.ToString("P0"));
+                    __builder.AddContent(113, (line.VatPercent / percentDivisor)?.ToString("P0"));
                     __builder.CloseElement();
                     __builder.AddMarkupContent(114, "\r\n                            ");
                     __builder.OpenElement(115, "p");
                     // Unit price is shown including VAT, and the line total below is computed from
                     // it, so both columns are gross figures.
-                    __builder.AddContent(116, CurrencyFormatter.ToFormattedCurrencyString(l.UnitPriceIncVAT, receipt.CurrencyCode, 2));
+                    __builder.AddContent(116, CurrencyFormatter.ToFormattedCurrencyString(line.UnitPriceIncVAT, receipt.CurrencyCode, 2));
                     __builder.CloseElement();
                     __builder.AddMarkupContent(117, "\r\n                            ");
                     __builder.OpenElement(118, "p");
                     // Quantity is cast to decimal? so that it multiplies with the nullable price.
                     // For example, 3 × 12.50 gives 37.50, and a null price gives a null total.
-                    __builder.AddContent(119, CurrencyFormatter.ToFormattedCurrencyString((decimal?)l.Quantity * l.UnitPriceIncVAT, receipt.CurrencyCode, 2));
+                    __builder.AddContent(119, CurrencyFormatter.ToFormattedCurrencyString((decimal?)line.Quantity * line.UnitPriceIncVAT, receipt.CurrencyCode, 2));
                     __builder.CloseElement();
                 }
             }
@@ -308,24 +308,24 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             __builder.CloseElement();
             // Payments are listed in the order the DTO provides them. Each payment row has four
             // cells that must match the four headers above.
-            foreach (var p in receipt.Payments)
+            foreach (var payment in receipt.Payments)
             {
                 __builder.OpenElement(141, "p");
                 // Uses the default ToString of the date, so both the format and the time part
                 // depend on culture.
-                __builder.AddContent(142, p.Date.ToString());
+                __builder.AddContent(142, payment.Date.ToString());
                 __builder.CloseElement();
                 __builder.AddMarkupContent(143, "\r\n                        ");
                 __builder.OpenElement(144, "p");
-                __builder.AddContent(145, p.Type);
+                __builder.AddContent(145, payment.Type);
                 __builder.CloseElement();
                 __builder.AddMarkupContent(146, "\r\n                        ");
                 __builder.OpenElement(147, "p");
-                __builder.AddContent(148, CurrencyFormatter.ToFormattedCurrencyString(p.AmountIncVat, receipt.CurrencyCode, 2));
+                __builder.AddContent(148, CurrencyFormatter.ToFormattedCurrencyString(payment.AmountIncVat, receipt.CurrencyCode, 2));
                 __builder.CloseElement();
                 __builder.AddMarkupContent(149, "\r\n                        ");
                 __builder.OpenElement(150, "p");
-                __builder.AddContent(151, p.AdditionalInfo);
+                __builder.AddContent(151, payment.AdditionalInfo);
                 __builder.CloseElement();
             }
             __builder.CloseElement();
@@ -370,7 +370,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
                            group b by b.VatPercent into g
                            orderby g.Key
                            select new { VatPerecent = g.Key, Amount = g.Sum(a => (a.UnitPriceIncVAT - a.UnitPriceExcVAT) * a.Quantity) }).ToList().Where(a => a.Amount > 0).ToList();
-            foreach (var i in vatRows)
+            foreach (var vatRow in vatRows)
             {
                 __builder.OpenElement(170, "div");
                 __builder.AddAttribute(171, "class", "row");
@@ -378,13 +378,13 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
                 __builder.OpenElement(173, "strong");
                 __builder.AddContent(174, L["Vat"].Value);
                 __builder.AddContent(175, " (");
-                __builder.AddContent(176, (i.VatPerecent / adr)?.ToString("P0"));
+                __builder.AddContent(176, (vatRow.VatPerecent / percentDivisor)?.ToString("P0"));
                 __builder.AddContent(177, ")");
                 __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.AddMarkupContent(178, "\r\n                                        ");
                 __builder.OpenElement(179, "p");
-                __builder.AddContent(180, CurrencyFormatter.ToFormattedCurrencyString(i.Amount, receipt.CurrencyCode, 2));
+                __builder.AddContent(180, CurrencyFormatter.ToFormattedCurrencyString(vatRow.Amount, receipt.CurrencyCode, 2));
                 __builder.CloseElement();
                 __builder.CloseElement();
             }

@@ -304,8 +304,8 @@ public class _Register : ComponentBase
         // The whole query string is lowercased before parsing, so the key "returnUrl" is matched
         // case-insensitively, but the target path is lowercased too. For example
         // ?ReturnUrl=/My/Page yields "/my/page".
-        var filteredQuery = System.Web.HttpUtility.ParseQueryString(new Uri(NavManager.Uri).Query.ToLower());
-        _returnUrl = filteredQuery.Get("returnUrl");
+        var lowercaseQuery = System.Web.HttpUtility.ParseQueryString(new Uri(NavManager.Uri).Query.ToLower());
+        _returnUrl = lowercaseQuery.Get("returnUrl");
 
         // Any missing or off-site return address falls back to the site root.
         if (string.IsNullOrEmpty(_returnUrl) || !IsLocalUrl(_returnUrl))
@@ -353,13 +353,13 @@ public class _Register : ComponentBase
         // Only options with Allow set are sent. Marketing flag and newsletter IDs are merged into
         // the single MarketingFlags list. Id.Value throws if an allowed option has a null Id.
         formModel.ProtectionOptions = Widget.ProtectionOptions;
-        var allownessMarketingFlags = Widget.MarketingOptions.Where(a => a.Allow).Select(a => a.Id.Value);
-        var allownessNewsletters = Widget.NewsletterOptions.Where(a => a.Allow).Select(a => a.Id.Value);
+        var allowedMarketingFlagIds = Widget.MarketingOptions.Where(a => a.Allow).Select(a => a.Id.Value);
+        var allowedNewsletterIds = Widget.NewsletterOptions.Where(a => a.Allow).Select(a => a.Id.Value);
 
         // The list is rebuilt on every submit so a retry after failure does not duplicate IDs.
         formModel.MarketingFlags = new();
-        formModel.MarketingFlags.AddRange(allownessMarketingFlags);
-        formModel.MarketingFlags.AddRange(allownessNewsletters);
+        formModel.MarketingFlags.AddRange(allowedMarketingFlagIds);
+        formModel.MarketingFlags.AddRange(allowedNewsletterIds);
         var result = await AccountService.CreateAccount(formModel);
 
         // A null result is treated as failure, and _adding is cleared so the visitor can try

@@ -162,8 +162,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
                 isValid = false;
                 return;
             }
-            var validate = await AccountService.ValidateResetPasswordToken(_token);
-            isValid = validate;
+            isValid = await AccountService.ValidateResetPasswordToken(_token);
             _loading = false;
         }
 

@@ -208,10 +208,10 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.Account
             var uri = NavigationManager.Uri;
             // The whole query is lowercased before parsing, so "OrderId" and "ORDERID" both match.
             // Lowercasing also keeps the Guid valid, since Guid.TryParse ignores hex case.
-            string orderid = HttpUtility.ParseQueryString(new Uri(uri).Query.ToLower()).Get("orderid");
+            string orderIdText = HttpUtility.ParseQueryString(new Uri(uri).Query.ToLower()).Get("orderid");
             // Without a valid Guid, the service is not called, so _response keeps its previous
             // value. On first load that value is null, which shows the error text.
-            if (!string.IsNullOrEmpty(orderid) && Guid.TryParse(orderid, out Guid orderId))
+            if (!string.IsNullOrEmpty(orderIdText) && Guid.TryParse(orderIdText, out Guid orderId))
             {
                 _loading = true;
                 _response = await eDocumentService.GetEDocument(orderId);

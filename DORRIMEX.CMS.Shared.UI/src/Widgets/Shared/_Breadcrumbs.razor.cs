@@ -61,7 +61,7 @@ public class _Breadcrumbs : ComponentBase
         _links = new List<BreadcrumbLink>();
 
         var uri = new Uri(NavigationManager.Uri);
-        var currentUri = uri.GetLeftPart(UriPartial.Path).Replace(NavigationManager.BaseUri, "");
+        var relativePath = uri.GetLeftPart(UriPartial.Path).Replace(NavigationManager.BaseUri, "");
 
         _links.Add(new BreadcrumbLink
         {
@@ -71,7 +71,7 @@ public class _Breadcrumbs : ComponentBase
             Title = "Home"
         });
 
-        var parts = currentUri.Split('/');
+        var parts = relativePath.Split('/');
         var i = 1;
         foreach (var slug in parts)
         {
