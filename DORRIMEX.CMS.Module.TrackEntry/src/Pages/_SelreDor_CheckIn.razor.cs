@@ -259,10 +259,10 @@ public class _SelreDor_CheckIn : ComponentBase, IDisposable
         // The query string is lowercased before parsing, so "ID=" or "Id=" also match the "id"
         // key. A missing or unparsable value leaves _orderItemId as Guid.Empty and _orderInfo
         // unset.
-        if (Guid.TryParse(HttpUtility.ParseQueryString(uri.Query.ToLower()).Get("id"), out Guid _orderItemGuid))
+        if (Guid.TryParse(HttpUtility.ParseQueryString(uri.Query.ToLower()).Get("id"), out Guid orderItemId))
         {
-            _orderItemId = _orderItemGuid;
-            _orderInfo = await TrackEntryService.GetBasicOrderItemInfo(_orderItemGuid);
+            _orderItemId = orderItemId;
+            _orderInfo = await TrackEntryService.GetBasicOrderItemInfo(orderItemId);
 
             if (!String.IsNullOrEmpty(_orderInfo?.EventCoordNumber))
             {

@@ -262,9 +262,9 @@ public class _SelreDor_YourEvent : ComponentBase
 
         // Lowercasing the query lets any casing of the "id" key match. An invalid or missing id
         // leaves _orderGroupId empty and _orderInfo null.
-        if (Guid.TryParse(HttpUtility.ParseQueryString(uri.Query.ToLower()).Get("id"), out Guid _outGuid))
+        if (Guid.TryParse(HttpUtility.ParseQueryString(uri.Query.ToLower()).Get("id"), out Guid orderGroupId))
         {
-            _orderGroupId = _outGuid;
+            _orderGroupId = orderGroupId;
             _orderInfo = await TrackEntryService.GetBasicOrderInfo(_orderGroupId);
         }
 

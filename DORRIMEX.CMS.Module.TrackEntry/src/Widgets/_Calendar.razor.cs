@@ -86,11 +86,11 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Widgets
                 .ToList();
 
             // Every month starts selected, so the first render shows all events.
-            foreach (var mes in _months)
+            foreach (var month in _months)
             {
-                if (!_selectedMonths.Contains(mes.Id.ToString()))
+                if (!_selectedMonths.Contains(month.Id.ToString()))
                 {
-                    _selectedMonths.Add(mes.Id.ToString());
+                    _selectedMonths.Add(month.Id.ToString());
                 }
             }
 
@@ -102,11 +102,11 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Widgets
 
             // Every venue starts selected as well. Venues are matched by FullName alone, so two
             // venues sharing a name act as one option.
-            foreach (var venete in _venues)
+            foreach (var venue in _venues)
             {
-                if (!_selectedVenues.Contains(venete))
+                if (!_selectedVenues.Contains(venue))
                 {
-                    _selectedVenues.Add(venete);
+                    _selectedVenues.Add(venue);
                 }
             }
 
@@ -136,15 +136,15 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Widgets
         /// </summary>
         private void FilterData()
         {
-            var _filteredEvents = _events.Where(e => _selectedVenues.Any(fv => fv == e.Venue.FullName)).ToList();
+            var filteredEvents = _events.Where(e => _selectedVenues.Any(fv => fv == e.Venue.FullName)).ToList();
 
-            if(_selectedClass != "All") _filteredEvents = _filteredEvents.Where(e => e.SubClassification.ToString() == _selectedClass).ToList();
+            if(_selectedClass != "All") filteredEvents = filteredEvents.Where(e => e.SubClassification.ToString() == _selectedClass).ToList();
 
             // This query is deferred and re-reads _selectedMonths each time it is enumerated
             // below.
             var filteredMonths = _months.Where(m => _selectedMonths.Contains(m.Id.ToString()));            
 
-            _groupedEvents = _filteredEvents
+            _groupedEvents = filteredEvents
                 .OrderBy(d => d.Date)
                 .GroupBy(d => new { d.Date.Year, d.Date.Month })
                 .Select(g => new GroupedEventInfo

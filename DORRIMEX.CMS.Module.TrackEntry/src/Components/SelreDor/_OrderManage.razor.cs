@@ -107,16 +107,16 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                             __builder2.OpenComponent<InputText>(18);
                             __builder2.AddComponentParameter(19, "type", "text");
                             __builder2.AddComponentParameter(20, "class", "text-center");
-                            __builder2.AddComponentParameter(21, "Value", (string)(question.Answer));
-                            __builder2.AddComponentParameter(22, "ValueChanged", (EventCallback<string>)EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
+                            __builder2.AddComponentParameter(21, "Value", question.Answer);
+                            __builder2.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
                             __builder2.AddComponentParameter(23, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => question.Answer));
                             __builder2.CloseComponent();
                         }
                         else if (question.Type == eQuestionType.YesNo)
                         {
                             __builder2.OpenComponent<_YesNoSelector>(24);
-                            __builder2.AddComponentParameter(25, "Value", (string)(question.Answer));
-                            __builder2.AddComponentParameter(26, "ValueChanged", (EventCallback<string>)EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
+                            __builder2.AddComponentParameter(25, "Value", question.Answer);
+                            __builder2.AddComponentParameter(26, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
                             __builder2.CloseComponent();
                         }
                         else if (question.Type == eQuestionType.Comment)
@@ -124,16 +124,16 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                             __builder2.OpenComponent<InputTextArea>(27);
                             __builder2.AddComponentParameter(28, "rows", "4");
                             __builder2.AddComponentParameter(29, "class", "text-center");
-                            __builder2.AddComponentParameter(30, "Value", (string)(question.Answer));
-                            __builder2.AddComponentParameter(31, "ValueChanged", (EventCallback<string>)EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
+                            __builder2.AddComponentParameter(30, "Value", question.Answer);
+                            __builder2.AddComponentParameter(31, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
                             __builder2.AddComponentParameter(32, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => question.Answer));
                             __builder2.CloseComponent();
                         }
                         else if (question.Type == eQuestionType.DropdownSelect)
                         {
                             __builder2.OpenComponent<InputSelect<string>>(33);
-                            __builder2.AddComponentParameter(34, "Value", (string)(question.Answer));
-                            __builder2.AddComponentParameter(35, "ValueChanged", (EventCallback<string>)EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
+                            __builder2.AddComponentParameter(34, "Value", question.Answer);
+                            __builder2.AddComponentParameter(35, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
                             __builder2.AddComponentParameter(36, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => question.Answer));
                             __builder2.AddComponentParameter(37, "ChildContent", (RenderFragment)((__builder3) =>
                             {
@@ -153,8 +153,8 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                             // The question id is used as the radio group name so radio groups of
                             // different questions don't interfere with each other.
                             __builder2.AddComponentParameter(42, "Name", question.Id.ToString());
-                            __builder2.AddComponentParameter(43, "Value", (string)(question.Answer));
-                            __builder2.AddComponentParameter(44, "ValueChanged", (EventCallback<string>)EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
+                            __builder2.AddComponentParameter(43, "Value", question.Answer);
+                            __builder2.AddComponentParameter(44, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) => { question.Answer = __value; }));
                             __builder2.AddComponentParameter(45, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => question.Answer));
                             __builder2.AddComponentParameter(46, "ChildContent", (RenderFragment)((__builder3) =>
                             {
@@ -166,7 +166,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                                     __builder3.AddAttribute(50, "class", "cell shrink");
                                     __builder3.OpenElement(51, "label");
                                     __builder3.OpenComponent<InputRadio<string>>(52);
-                                    __builder3.AddComponentParameter(53, "Value", (string)(option));
+                                    __builder3.AddComponentParameter(53, "Value", option);
                                     __builder3.CloseComponent();
                                     __builder3.AddMarkupContent(54, "\r\n                                                ");
                                     __builder3.AddContent(55, option);
@@ -269,10 +269,10 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                         foreach (var slot in group.Slots)
                         {
                             __builder.OpenComponent<_ParticipantDraggable>(96);
-                            __builder.AddComponentParameter(97, "Slot", (EventManageDTO.SlotDTO)(slot));
-                            __builder.AddComponentParameter(98, "OnDropped", (EventCallback<EventManageDTO.SlotDTO>)EventCallback.Factory.Create<EventManageDTO.SlotDTO>(this, (EventManageDTO.SlotDTO e) => this.OnSlotDraggingDropped(e, eventInfo)));
-                            __builder.AddComponentParameter(99, "DraggingSlot", (EventManageDTO.SlotDTO)(_slotBeingDragged));
-                            __builder.AddComponentParameter(100, "DraggingSlotChanged", (EventCallback<EventManageDTO.SlotDTO>)EventCallback.Factory.Create<EventManageDTO.SlotDTO>(this, (EventManageDTO.SlotDTO __value) => { _slotBeingDragged = __value; }));
+                            __builder.AddComponentParameter(97, "Slot", slot);
+                            __builder.AddComponentParameter(98, "OnDropped", EventCallback.Factory.Create<EventManageDTO.SlotDTO>(this, (EventManageDTO.SlotDTO e) => this.OnSlotDraggingDropped(e, eventInfo)));
+                            __builder.AddComponentParameter(99, "DraggingSlot", _slotBeingDragged);
+                            __builder.AddComponentParameter(100, "DraggingSlotChanged", EventCallback.Factory.Create<EventManageDTO.SlotDTO>(this, (EventManageDTO.SlotDTO __value) => { _slotBeingDragged = __value; }));
                             __builder.CloseComponent();
                         }
                         __builder.CloseElement();
@@ -283,7 +283,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                 else if (_movingSpectatorsEventId == eventInfo.EventId)
                 {
                     __builder.OpenComponent<_SpectatorMoveMode>(101);
-                    __builder.AddComponentParameter(102, "EventInfo", (EventManageDTO)(eventInfo));
+                    __builder.AddComponentParameter(102, "EventInfo", eventInfo);
                     __builder.CloseComponent();
                 }
                 else
@@ -304,12 +304,12 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                         foreach (var slot in group.Slots)
                         {
                             __builder.OpenComponent<_Participant>(113);
-                            __builder.AddComponentParameter(114, "OrderItemId", (Guid)(slot.Id));
-                            __builder.AddComponentParameter(115, "OnInviteParticipant", (EventCallback<EventManageDTO.ParticipantDTO>)EventCallback.Factory.Create<EventManageDTO.ParticipantDTO>(this, (EventManageDTO.ParticipantDTO e) => this.OnInviteParticipant(eventInfo, e)));
-                            __builder.AddComponentParameter(116, "Participant", (EventManageDTO.ParticipantDTO)(slot.MainParticipant));
-                            __builder.AddComponentParameter(117, "LoggedInUser", (EventManageDTO.ParticipantDTO)(_orderInfo.LoggedInUser));
-                            __builder.AddComponentParameter(118, "LoggedInUserIsParticipant", (bool)(eventInfo.LoggedInUserIsParticipant));
-                            __builder.AddComponentParameter(119, "LoggedInUserIsParticipantChanged", (EventCallback<bool>)EventCallback.Factory.Create<bool>(this, (bool __value) => { eventInfo.LoggedInUserIsParticipant = __value; }));
+                            __builder.AddComponentParameter(114, "OrderItemId", slot.Id);
+                            __builder.AddComponentParameter(115, "OnInviteParticipant", EventCallback.Factory.Create<EventManageDTO.ParticipantDTO>(this, (EventManageDTO.ParticipantDTO e) => this.OnInviteParticipant(eventInfo, e)));
+                            __builder.AddComponentParameter(116, "Participant", slot.MainParticipant);
+                            __builder.AddComponentParameter(117, "LoggedInUser", _orderInfo.LoggedInUser);
+                            __builder.AddComponentParameter(118, "LoggedInUserIsParticipant", eventInfo.LoggedInUserIsParticipant);
+                            __builder.AddComponentParameter(119, "LoggedInUserIsParticipantChanged", EventCallback.Factory.Create<bool>(this, (bool __value) => { eventInfo.LoggedInUserIsParticipant = __value; }));
                             __builder.CloseComponent();
                         }
                         // Additional participants are listed after all main participants of the
@@ -318,13 +318,13 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                         foreach (var additional in group.Slots.SelectMany(s => s.AdditionalParticipants))
                         {
                             __builder.OpenComponent<_Participant>(120);
-                            __builder.AddComponentParameter(121, "IsParticipant", (bool)(false));
-                            __builder.AddComponentParameter(122, "OrderItemId", (Guid)(additional.OrderItemId.Value));
-                            __builder.AddComponentParameter(123, "OnInviteParticipant", (EventCallback<EventManageDTO.ParticipantDTO>)EventCallback.Factory.Create<EventManageDTO.ParticipantDTO>(this, (EventManageDTO.ParticipantDTO e) => this.OnInviteParticipant(eventInfo, e)));
-                            __builder.AddComponentParameter(124, "Participant", (EventManageDTO.ParticipantDTO)(additional));
-                            __builder.AddComponentParameter(125, "LoggedInUser", (EventManageDTO.ParticipantDTO)(_orderInfo.LoggedInUser));
-                            __builder.AddComponentParameter(126, "LoggedInUserIsParticipant", (bool)(eventInfo.LoggedInUserIsParticipant));
-                            __builder.AddComponentParameter(127, "LoggedInUserIsParticipantChanged", (EventCallback<bool>)EventCallback.Factory.Create<bool>(this, (bool __value) => { eventInfo.LoggedInUserIsParticipant = __value; }));
+                            __builder.AddComponentParameter(121, "IsParticipant", false);
+                            __builder.AddComponentParameter(122, "OrderItemId", additional.OrderItemId.Value);
+                            __builder.AddComponentParameter(123, "OnInviteParticipant", EventCallback.Factory.Create<EventManageDTO.ParticipantDTO>(this, (EventManageDTO.ParticipantDTO e) => this.OnInviteParticipant(eventInfo, e)));
+                            __builder.AddComponentParameter(124, "Participant", additional);
+                            __builder.AddComponentParameter(125, "LoggedInUser", _orderInfo.LoggedInUser);
+                            __builder.AddComponentParameter(126, "LoggedInUserIsParticipant", eventInfo.LoggedInUserIsParticipant);
+                            __builder.AddComponentParameter(127, "LoggedInUserIsParticipantChanged", EventCallback.Factory.Create<bool>(this, (bool __value) => { eventInfo.LoggedInUserIsParticipant = __value; }));
                             __builder.CloseComponent();
                         }
                         __builder.CloseElement();
@@ -387,9 +387,7 @@ namespace DORRIMEX.CMS.Module.TrackEntry.Components.SelreDor
                     if (slot.MainParticipant.Email?.ToLower()?.Trim() == participant.Email?.ToLower()?.Trim())
                     {
                         alreadyInvited = true;
-                        // This break only leaves the inner checks for this slot; the outer loop
-                        // keeps going until every slot has been scanned, but alreadyInvited stays
-                        // true once set.
+                        // This break ends the scan of the slots at the first match.
                         break;
                     }
                 }
