@@ -45,9 +45,8 @@ public partial class _EventApply : ComponentBase, IDisposable
     protected override async Task OnInitializedAsync()
     {
         string tabId = HttpUtility.ParseQueryString(new Uri(NavManager.Uri).Query.ToLower()).Get("tab");
-        // Enum.Parse throws on an unknown tab value, so a bad query string fails the load; an
-        // absent or empty tab means the garage.
-        _tabPage = string.IsNullOrEmpty(tabId) ? eTabPageType.GARAGE : Enum.Parse<eTabPageType>(tabId, true);
+        // An absent, empty or unrecognised tab value means the garage.
+        _tabPage = !string.IsNullOrEmpty(tabId) && Enum.TryParse(tabId, true, out eTabPageType tab) ? tab : eTabPageType.GARAGE;
 
         // Clubs, vehicles and questions load only while the event is on sale, so they stay null
         // after the deadline.

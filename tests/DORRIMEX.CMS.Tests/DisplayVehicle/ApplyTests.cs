@@ -64,4 +64,7 @@ public class ApplyTests : DisplayVehicleContext
         Click(app, "a.button", "Submit");
         Shows(app, "You are applying to display with Classic Owners Club");
     }
+
+    [Fact]
+    public void An_unknown_tab_in_the_address_opens_the_garage() => Open(ApplyPage + "?tab=history", "Individual Display");
 }
