@@ -14,10 +14,11 @@ using DORRIMEX.CMS.Common.Enumerations;
 
 namespace DORRIMEX.CMS.Module.Shop.Components
 {
-    public class _PickYourSpot : ComponentBase
+    public class _PickYourSpot : ComponentBase, IDisposable
     {
         private bool _jsInitilazed = false;
         private IJSObjectReference? _jsModule;
+        private DotNetObjectReference<_PickYourSpot>? _objRef;
 
         private PickYourSpotDTO? _pickYourSpot = null;
         private bool _adding = false;
@@ -193,7 +194,8 @@ namespace DORRIMEX.CMS.Module.Shop.Components
             _jsInitilazed = true;
             var module = await JsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/DORRIMEX.CMS.Module.Shop/Components/_PickYourSpot.razor.js?v=3");
             _jsModule = module;
-            await module.InvokeVoidAsync("start", DotNetObjectReference.Create<_PickYourSpot>(this));
+            _objRef = DotNetObjectReference.Create(this);
+            await module.InvokeVoidAsync("start", _objRef);
             _pickYourSpot = await AllocatedAreaService.LoadPickYourSpot();
             _loading = false;
         }
@@ -478,5 +480,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components
             public required Guid Id { get; set; }
             public string? Ref { get; set; }
         }
+
+        public void Dispose() => _objRef?.Dispose();
     }
 }

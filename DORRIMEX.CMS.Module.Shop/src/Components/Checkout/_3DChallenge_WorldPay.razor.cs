@@ -14,9 +14,10 @@ using Microsoft.JSInterop;
 /// Modal hosting the card security challenge: a form posts the JWT into a named iframe, and script
 /// reports the outcome back through a .NET reference.
 /// </summary>
-public class _3DChallenge_WorldPay : ComponentBase
+public class _3DChallenge_WorldPay : ComponentBase, IDisposable
 {
 	private ChallengeDTO? _currentChallenge;
+	private DotNetObjectReference<_3DChallenge_WorldPay>? _objRef;
 	private bool _opened3Dsecure;
 	private string _baseUrl = default!;
 
@@ -116,7 +117,8 @@ public class _3DChallenge_WorldPay : ComponentBase
 		{
 			_opened3Dsecure = true;
 			// moved the form load here to the modal will have been open and fully loaded and can be reused without having to re-instantiate
-			await JsModule.InvokeVoidAsync("openChallenge", DotNetObjectReference.Create(this), Configuration["HostUrl"]);
+			_objRef = DotNetObjectReference.Create(this);
+			await JsModule.InvokeVoidAsync("openChallenge", _objRef, Configuration["HostUrl"]);
 		}
 
 		await base.OnAfterRenderAsync(firstRender);
@@ -150,4 +152,6 @@ public class _3DChallenge_WorldPay : ComponentBase
 
 		return true;
 	}
+
+	public void Dispose() => _objRef?.Dispose();
 }

@@ -14,13 +14,14 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 	/// Renders a hidden form that posts the card BIN and JWT into a hidden iframe for 3-D Secure
 	/// device data collection, then reports the result to the parent through OnDDCResponse.
 	/// </summary>
-	public class _3DDeviceData_WorldPay : ComponentBase
+	public class _3DDeviceData_WorldPay : ComponentBase, IDisposable
 	{
 		[Parameter] public DeviceDataCollectionDTO DDC { get; set; }
 		[Parameter] public EventCallback<ThreeDDDCResponseDTO> OnDDCResponse { get; set; }
 		[Parameter] public IJSObjectReference JsModule { get; set; }
 
 		private bool _opened3Dsecure { get; set; } = false;
+		private DotNetObjectReference<_3DDeviceData_WorldPay> _objRef;
 
 		private DeviceDataCollectionDTO _currentDDC;
 
@@ -93,7 +94,8 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 
 				// The JS side needs the rendered form, which is why this runs after render rather
 				// than in OnParametersSet.
-				await JsModule.InvokeVoidAsync("initDDC", DotNetObjectReference.Create(this)).ConfigureAwait(true);
+				_objRef = DotNetObjectReference.Create(this);
+				await JsModule.InvokeVoidAsync("initDDC", _objRef).ConfigureAwait(true);
 			}
 
 			await base.OnAfterRenderAsync(firstRender);
@@ -128,5 +130,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 		[Inject] private IPaymentService PaymentService { get; set; }
 		[Inject] private IToastService ToastService { get; set; }
 		[Inject] private IWebBasketService BasketService { get; set; }
+
+		public void Dispose() => _objRef?.Dispose();
 	}
 }

@@ -28,6 +28,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 		///////////////////////////////////////////////////////////////////////
 
 		private string _cardholderName;
+		private DotNetObjectReference<_CreditCardForm_WorldPay> _objRef;
 
 		private bool _jsInitilazed = false;
 		private bool _formSetup = false;
@@ -217,7 +218,8 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 
 					_jsModule = await JsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/DORRIMEX.CMS.Module.Shop/Components/Checkout/_CreditCardForm_WorldPay.razor.js");
 
-					await _jsModule.InvokeVoidAsync("setupCheckoutForm", DotNetObjectReference.Create(this), CheckoutInfo.IntergrationKey, CheckoutInfo.IntergrationUrl);
+					_objRef = DotNetObjectReference.Create(this);
+					await _jsModule.InvokeVoidAsync("setupCheckoutForm", _objRef, CheckoutInfo.IntergrationKey, CheckoutInfo.IntergrationUrl);
 
 					_formSetup = true;
 
@@ -547,6 +549,7 @@ namespace DORRIMEX.CMS.Module.Shop.Components.Checkout
 				await _jsModule.InvokeVoidAsync("remove");
 				await _jsModule.DisposeAsync();
 			}
+			_objRef?.Dispose();
 		}
 	}
 }

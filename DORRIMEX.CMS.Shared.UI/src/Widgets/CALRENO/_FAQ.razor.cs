@@ -13,7 +13,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.CALRENO
     /// Shows questions grouped by ShortDesc, with category menus for mobile and desktop and answers
     /// that open on click.
     /// </summary>
-    public class _FAQ : ComponentBase
+    public class _FAQ : ComponentBase, IDisposable
     {
         [Inject]
         private IJSRuntime JsRuntime { get; set; }
@@ -23,6 +23,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.CALRENO
 
         private bool _jsInitilazed;
         private IJSObjectReference? _jsModule;
+        private DotNetObjectReference<_FAQ>? _objRef;
         private bool _showMobileMenu;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -214,7 +215,8 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.CALRENO
                 _jsModule = await JsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/DORRIMEX.CMS.Shared.UI/Widgets/CALRENO/_FAQ.razor.js");
                 // The module receives a reference to this component, so script code can call back
                 // into it.
-                await _jsModule.InvokeVoidAsync("start", DotNetObjectReference.Create(this));
+                _objRef = DotNetObjectReference.Create(this);
+                await _jsModule.InvokeVoidAsync("start", _objRef);
             }
         }
 
@@ -230,5 +232,7 @@ namespace DORRIMEX.CMS.Shared.UI.Widgets.CALRENO
         {
             _showMobileMenu = !_showMobileMenu;
         }
+
+        public void Dispose() => _objRef?.Dispose();
     }
 }
