@@ -120,6 +120,28 @@ public class MyAccountTests : ProgramContext
         Assert.Single(page.FindAll(".address-book-address"));
     }
 
+    [Theory]
+    [InlineData("it-IT")]
+    [InlineData("")]
+    public void Address_book_without_the_browser_region_in_the_country_list_takes_the_looked_up_country(string culture)
+    {
+        // Italy is not in the stand-in's country list, and the invariant culture has no region.
+        CultureInfo.CurrentCulture = new CultureInfo(culture);
+        var page = Open("Address Book");
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
+        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
+        page.InvokeAsync(() =>
+        {
+            var lookup = page.Find("input[placeholder^='Start typing']");
+            lookup.Input("Meadow Garage");
+            lookup.KeyUp();
+        }).Wait();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".address-lookup-results li"), li => li.TextContent.Contains("5 Meadow Lane")));
+        Assert.Empty(page.FindAll(".country-select"));
+        Act(page, () => page.FindAll(".address-lookup-results li").Single(li => li.TextContent.Contains("5 Meadow Lane")).Click());
+        page.WaitForAssertion(() => Assert.Equal("United Kingdom", page.Find(".country-select span").TextContent));
+    }
+
     [Fact]
     public void Contact_preferences_toggled_and_saved_are_kept()
     {

@@ -138,12 +138,19 @@ public class _CountrySelect : ComponentBase
 
         if (Country == null)
         {
-            var region = new System.Globalization.RegionInfo(System.Globalization.CultureInfo.CurrentCulture.LCID);
-            var regionIso3 = region.ThreeLetterISORegionName;
+            // A culture without a region (invariant or neutral) has no RegionInfo, and a region
+            // missing from the list matches no country: either way Country stays null, so nothing
+            // is rendered until an address brings its country.
+            try
+            {
+                var region = new System.Globalization.RegionInfo(System.Globalization.CultureInfo.CurrentCulture.LCID);
+                var regionIso3 = region.ThreeLetterISORegionName;
 
-            // The culture's region must be in the list, because First throws when no country
-            // matches.
-            Country = _countries?.First(c => c.ISO3 == regionIso3);
+                Country = _countries?.FirstOrDefault(c => c.ISO3 == regionIso3);
+            }
+            catch (System.ArgumentException)
+            {
+            }
         }
             
 
