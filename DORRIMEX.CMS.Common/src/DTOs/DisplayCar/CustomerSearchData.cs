@@ -87,7 +87,7 @@ namespace DORRIMEX.CMS.Common.DTOs.DisplayCar
         /// <summary>
         /// Informs if this is the last search results page
         /// </summary>
-        public bool IsLastPage => Page == PageKeys.Count;
+        public bool IsLastPage => Page == PageKeys.Count - 1;
 
         /// <summary>
         /// The search results returned for this page.
@@ -106,7 +106,7 @@ namespace DORRIMEX.CMS.Common.DTOs.DisplayCar
 
         /// <summary>
         /// PageSize can only be set here. Keys start with one blank CustomerDTO as the first page
-        /// starting point, so PageCount begins at 1 and IsLastPage is false on page 0 until more
+        /// starting point, so PageCount begins at 1 and IsLastPage is true on page 0 until more
         /// keys are added.
         /// </summary>
         public CustomerSearchData(int pageSize)
