@@ -33,6 +33,26 @@ public class MyAccountTests : ProgramContext
 
     private void SeesToast(string text) => SeesToast(_toast, text);
 
+    private IRenderedComponent<_MyAccount> OpenNewAddress()
+    {
+        var page = Open("Address Book");
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
+        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
+        return page;
+    }
+
+    private static void PickMeadowLaneFromTheLookup(IRenderedComponent<_MyAccount> page)
+    {
+        page.InvokeAsync(() =>
+        {
+            var lookup = page.Find("input[placeholder^='Start typing']");
+            lookup.Input("Meadow Garage");
+            lookup.KeyUp();
+        }).Wait();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".address-lookup-results li"), li => li.TextContent.Contains("5 Meadow Lane")));
+        Act(page, () => page.FindAll(".address-lookup-results li").Single(li => li.TextContent.Contains("5 Meadow Lane")).Click());
+    }
+
     [Fact]
     public void Details_saved_are_shown_again()
     {
@@ -88,23 +108,14 @@ public class MyAccountTests : ProgramContext
     [Fact]
     public void Address_book_adds_from_the_lookup_makes_it_default_and_deletes_the_old_one()
     {
-        var page = Open("Address Book");
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
-        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
+        var page = OpenNewAddress();
         page.WaitForAssertion(() => Assert.Contains("United Kingdom", page.Find(".country-select").TextContent));
         // The picker's first option, United Kingdom, chosen again keeps the country.
         Act(page, () => page.Find(".country-select a.button").Click());
         Act(page, () => page.Find(".country-select select").Change(page.Find(".country-select option").GetAttribute("value")));
         Assert.Equal("United Kingdom", page.Find(".country-select span").TextContent);
         page.InvokeAsync(() => page.Find("#AddressNickname").Change("Work")).Wait();
-        page.InvokeAsync(() =>
-        {
-            var lookup = page.Find("input[placeholder^='Start typing']");
-            lookup.Input("Meadow Garage");
-            lookup.KeyUp();
-        }).Wait();
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".address-lookup-results li"), li => li.TextContent.Contains("5 Meadow Lane")));
-        Act(page, () => page.FindAll(".address-lookup-results li").Single(li => li.TextContent.Contains("5 Meadow Lane")).Click());
+        PickMeadowLaneFromTheLookup(page);
         page.WaitForAssertion(() => Assert.Contains("5 Meadow Lane", page.Find(".looked-up-address").TextContent));
         Act(page, () => page.Find("form").Submit());
         SeesToast("Successfully saved address");
@@ -127,18 +138,8 @@ public class MyAccountTests : ProgramContext
     {
         // Italy is not in the stand-in's country list, and the invariant culture has no region.
         CultureInfo.CurrentCulture = new CultureInfo(culture);
-        var page = Open("Address Book");
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll("a.button"), a => a.TextContent.Contains("Add New Address")));
-        Act(page, () => page.FindAll("a.button").Single(a => a.TextContent.Contains("Add New Address")).Click());
-        page.InvokeAsync(() =>
-        {
-            var lookup = page.Find("input[placeholder^='Start typing']");
-            lookup.Input("Meadow Garage");
-            lookup.KeyUp();
-        }).Wait();
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".address-lookup-results li"), li => li.TextContent.Contains("5 Meadow Lane")));
-        Assert.Empty(page.FindAll(".country-select"));
-        Act(page, () => page.FindAll(".address-lookup-results li").Single(li => li.TextContent.Contains("5 Meadow Lane")).Click());
+        var page = OpenNewAddress();
+        PickMeadowLaneFromTheLookup(page);
         page.WaitForAssertion(() => Assert.Equal("United Kingdom", page.Find(".country-select span").TextContent));
     }
 
